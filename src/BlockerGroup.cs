@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+public class BlockerGroup : MonoBehaviour {}

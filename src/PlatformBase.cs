@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class PlatformBase 
+{
+	
+	public PlatformBase ()
+	{
+		
+	}
+
+	public virtual void Share()
+	{
+	
+	}
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StartGameDate
+{
+    public string levelId;//level
+    public bool addLife;
+}
