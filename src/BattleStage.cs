@@ -6,6 +6,6 @@ public class BattleStage : MonoBehaviour
 	/// <summary>
 	/// Private without SerializeField, so the Inspector cannot assign it.
 	/// </summary>
-	private Character princess;
-	private Character witch;
+	private Actor princess;
+	private Actor witch;
 }

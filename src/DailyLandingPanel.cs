@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Language;
 
 /// <summary>
 /// Daily login reward calendar: one DailyGiftComponent per entry in ConnectionManager.GiftInfoList,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Language;
 
 /// <summary>
 /// Asks whether to keep social-account progress or local progress; either choice hides the panel,

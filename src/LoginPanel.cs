@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tapjoy;
 using System.Collections.Generic;
 using System;
 

@@ -5,5 +5,5 @@ using UnityEngine;
 /// </summary>
 public class NonBattleStage : MonoBehaviour {
 
-	private Character princess;
+	private Actor princess;
 }

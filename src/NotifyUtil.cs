@@ -122,7 +122,7 @@ public class NotifyUtil
         enemy.SendMessage(function, obj, SendMessageOptions.DontRequireReceiver);
     }
 
-    public static void SendNotifyToUI(UIMessageEnum function, System.Object obj)
+    public static void SendNotifyToUI(UIMessageEnum function, System.Object obj = null)
     {
         GameObject[] gameUIPanels = GetUIObjects();
         if (gameUIPanels == null)

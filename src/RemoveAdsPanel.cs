@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ES2;
 
 public class RemoveAdsPanel : GameBasePanel
 {

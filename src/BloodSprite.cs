@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the blood bar sprite under a LabelUpTool; only its presence on the object is used.
+/// </summary>
+public class BloodSprite : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Billing channels that need their own account login before paying.
+/// </summary>
+public interface LoginInterface
+{
+    void Login(bool isLandScape);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A publisher platform that sells products itself.
+/// </summary>
+public interface PlatformInterface
+{
+    void PurchaseItem(string productId);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A probability interval of the sorted spawn table (ConditionConfig.sortedRange).
+/// </summary>
+[System.Serializable]
+public class Range
+{
+}

@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+
+/// <summary>
+/// YY store. Its billing SDK is not in the build, so a purchase only keeps its callback; nothing
+/// is granted without a billing answer.
+/// </summary>
+public class YYStore : StoreBase
+{
+    public YYStore()
+    {
+        Debug.Log("YYStore is inited!!!!!!!!!!!!");
+        isStoreInited = false;
+        buying = false;
+        tempProductId = string.Empty;
+        InitStore();
+    }
+
+    public override void InitStore()
+    {
+    }
+
+    public override void PurchaseItem(ProductEnum product, Action<PurchaseResultData> purchaseCallback)
+    {
+    }
+
+    public override void PurchaseItem(string productId, Action<PurchaseResultData> purchaseCallback)
+    {
+        tempProductId = productId;
+        qi = purchaseCallback;
+    }
+
+    public override void RestoreTransactions(Action<RestoredItem> callback)
+    {
+    }
+
+    protected override string ConvertGeneralProductIdToStoreId(ProductEnum product)
+    {
+        return string.Empty;
+    }
+}

@@ -1,0 +1,6 @@
+// Stand-in for NGUI: UIRoot (marks the root of a UI hierarchy).
+using UnityEngine;
+
+public class UIRoot : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+// Stand-in for NGUI: UIScrollView (nothing scrolls without rendering).
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour
+{
+    public void ResetPosition()
+    {
+    }
+}
