@@ -199,7 +199,7 @@ public class ScoreProcessComponent : GameBaseComponent
 			return;
 		}
 		_oneStarLabel.IsOpen = true;
-		CurveInfo _curveInfo = null;
+		CurveInfo _curveInfo = default(CurveInfo);
 		_curveInfo = new CurveInfo();
 		_curveInfo.tranObj = _oneStarLabel.transform;
 		_curveInfo.timeObj = 0.1f;
@@ -213,7 +213,7 @@ public class ScoreProcessComponent : GameBaseComponent
 			return;
 		}
 		_twoStarLabel.IsOpen = true;
-		CurveInfo _curveInfo = null;
+		CurveInfo _curveInfo = default(CurveInfo);
 		_curveInfo = new CurveInfo();
 		_curveInfo.tranObj = _twoStarLabel.transform;
 		_curveInfo.timeObj = 0.1f;
@@ -228,7 +228,7 @@ public class ScoreProcessComponent : GameBaseComponent
 		}
 		SoundManager.PlaySFX(SoundManager.LoadFromGroup("GetStar"));
 		_threeStarLabel.IsOpen = true;
-		CurveInfo _curveInfo = null;
+		CurveInfo _curveInfo = default(CurveInfo);
 		_curveInfo = new CurveInfo();
 		_curveInfo.tranObj = _threeStarLabel.transform;
 		_curveInfo.timeObj = 0.1f;

@@ -279,7 +279,7 @@ public class SettingComponent : GameBaseComponent
 		
 		SoundManager.PlaySFX(SoundManager.LoadFromGroup("Button"));
 		
-		CurveInfo _curveInfo = null;
+		CurveInfo _curveInfo = default(CurveInfo);
 		_curveInfo = new CurveInfo();
 		_curveInfo.tranObj = _settingGroup;
 		_curveInfo.delayObj = 0.1f;

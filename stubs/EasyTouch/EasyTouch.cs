@@ -76,7 +76,7 @@ public class EasyTouch : MonoBehaviour
     /// For the host: the object whose active 2-D collider (within layerMask) covers the world
     /// point, the one nearest the camera (lowest z) when several do; null when none.
     /// </summary>
-    public static GameObject PickObjectAt(Vector3 worldPoint, int layerMask = -1)
+    public static GameObject PickObjectAt(Vector3 worldPoint, int layerMask = Physics2D.DefaultRaycastLayers)
     {
         GameObject best = null;
         float bestZ = float.MaxValue;
@@ -152,6 +152,12 @@ public class EasyTouch : MonoBehaviour
         }
         foreach (Delegate handler in handlers.GetInvocationList())
         {
+            // Handlers of destroyed components (left by an engine reset) are skipped.
+            UnityEngine.Object owner = handler.Target as UnityEngine.Object;
+            if (!ReferenceEquals(owner, null) && owner == null)
+            {
+                continue;
+            }
             try
             {
                 ((GestureHandler)handler)(gesture);

@@ -162,7 +162,6 @@ public static class ObjectPoolManager
     private static GameObject Create(Pool pool)
     {
         GameObject instance = Object.Instantiate(pool.prefab) as GameObject;
-        instance.name = pool.prefab.name;
         instance.transform.parent = Root().transform;
         instance.SetActive(false);
         _owners[instance] = pool;

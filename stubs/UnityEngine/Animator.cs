@@ -25,7 +25,7 @@ namespace UnityEngine
         private int _state;
         private float _elapsed;
         private readonly HashSet<ClipEvent> _fired = new HashSet<ClipEvent>();
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
+        private readonly Dictionary<string, bool> _params = new Dictionary<string, bool>();
         private readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
 
         public float speed { get { return _speed; } set { _speed = value; } }
@@ -52,11 +52,10 @@ namespace UnityEngine
         public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateNameHash, layer, normalizedTime); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(_state, _elapsed); }
 
-        public void SetBool(string name, bool value) { _bools[name] = value; }
-        public bool GetBool(string name) { bool v; return _bools.TryGetValue(name, out v) && v; }
-        public void SetTrigger(string name) { _bools[name] = true; }
+        /// <summary>Parameters and weights are only stored (no state machine).</summary>
+        public void SetBool(string name, bool value) { _params[name] = value; }
+        public void SetTrigger(string name) { _params[name] = true; }
         public void SetLayerWeight(int layerIndex, float weight) { _weights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex) { float w; return _weights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f); }
 
         private void OnEnable() { Restart(0f); }
 

@@ -93,7 +93,6 @@ namespace UnityEngine
                     if (p.Length != 3) continue;
                     string key = Unescape(p[0]), v = Unescape(p[2]);
                     if (p[1] == "int") _values[key] = int.Parse(v, CultureInfo.InvariantCulture);
-                    else if (p[1] == "float") _values[key] = float.Parse(v, CultureInfo.InvariantCulture);
                     else _values[key] = v;
                 }
                 return _values;
@@ -117,8 +116,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (var kv in Values)
             {
-                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "int" : "string";
+                string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(v)).Append('\n');
             }
             File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
@@ -127,12 +126,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
     }
 
@@ -164,7 +160,7 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     /// <summary>A fixed 640 x 1136 portrait screen.</summary>
@@ -172,7 +168,7 @@ namespace UnityEngine
     {
         public static int width { get { return 640; } }
         public static int height { get { return 1136; } }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
     }
 
     /// <summary>No Java here: calls do nothing and return default values; GetStatic of an object gives a blank
@@ -181,9 +177,7 @@ namespace UnityEngine
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
         public T GetStatic<T>(string fieldName)
         {
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(fieldName);

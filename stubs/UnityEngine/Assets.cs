@@ -45,19 +45,15 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class TrailRenderer : Renderer { }
 
-    /// <summary>Only remembers whether it is playing.</summary>
+    /// <summary>Nothing is emitted.</summary>
     public class ParticleSystem : Component
     {
         public float startLifetime { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip;
-    }
+    public class AudioSource : Behaviour { }
 
     /// <summary>Screen and world are mapped one to one: ScreenToWorldPoint and WorldToScreenPoint return the point
     /// unchanged, ScreenPointToRay starts at (x, y, camera z) and looks along +z.</summary>
@@ -82,7 +78,7 @@ namespace UnityEngine
         }
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
-        public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, transform.position.z), Vector3.forward); }
+        public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, transform.position.z), new Vector3(0, 0, 1)); }
     }
 
     /// <summary>No network: a file:// (or plain path) address is read from disk, anything else fails with an error.

@@ -62,7 +62,9 @@ namespace UnityEngine
             RunStarts();
             RunMessage("FixedUpdate");
             RunMessage("Update");
-            if (OnFrame != null) OnFrame();
+            if (OnFrame != null)
+                foreach (Action hook in OnFrame.GetInvocationList())
+                    try { hook(); } catch (Exception ex) { Debug.LogException(ex); }
             Coroutines.Step(false);
             Invokes.Step();
             foreach (Component c in _components.ToArray())

@@ -42,7 +42,6 @@ namespace UnityEngine
             }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -81,12 +80,6 @@ namespace UnityEngine
             foreach (Component c in _components) if (type.IsInstanceOfType(c) && !c._destroyed) return c;
             return null;
         }
-        public T[] GetComponents<T>()
-        {
-            List<T> list = new List<T>();
-            foreach (Component c in _components) if (c is T && !c._destroyed) list.Add((T)(object)c);
-            return list.ToArray();
-        }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
@@ -101,15 +94,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             return Collect(type, includeInactive).ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                T c = t._go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
         }
         /// <summary>Self first, then children depth-first; inactive objects skipped unless asked.</summary>
         private List<Component> Collect(Type type, bool includeInactive)
@@ -175,16 +159,9 @@ namespace UnityEngine
         }
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
             foreach (GameObject go in EngineDriver.AllObjects())
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
+                if (go.tag == tag && go.activeInHierarchy) return go;
+            return null;
         }
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine
             Console.Out.WriteLine("[exception] " + exception.GetType().Name + ": " + exception.Message + " " + (nl < 0 ? trace : trace.Substring(0, nl)).Trim());
         }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     /// <summary>A fixed frame step of 1/30 s; time advances at the end of each EngineDriver.Step.</summary>

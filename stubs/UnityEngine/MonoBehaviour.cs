@@ -25,9 +25,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Invokes.Cancel(this, null); }
         public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-        public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -37,7 +34,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>A running coroutine: a stack of enumerators (nested ones on top) and what it waits for.</summary>
     public sealed class Coroutine : YieldInstruction
@@ -145,10 +141,6 @@ namespace UnityEngine
         internal static void Cancel(MonoBehaviour owner, string method)
         {
             _all.RemoveAll(e => (object)e.owner == owner && (method == null || e.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _all.Exists(e => (object)e.owner == owner && (method == null || e.method == method));
         }
         /// <summary>Calls the invokes that are due (also on disabled scripts, as the engine does).</summary>
         internal static void Step()

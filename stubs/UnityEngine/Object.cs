@@ -83,15 +83,12 @@ namespace UnityEngine
         public Transform transform { get { return _go == null ? null : _go.transform; } }
         public string tag { get { return _go.tag; } set { _go.tag = value; } }
         public override string name { get { return _go == null ? _name : _go.name; } set { if (_go != null) _go.name = value; } }
-        public bool CompareTag(string t) { return _go.tag == t; }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _go.GetComponent(type); }
-        public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return _go.GetComponentsInChildren(t, includeInactive); }
-        public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _go.SendMessage(methodName, value, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _go.BroadcastMessage(methodName, parameter, options); }
 

@@ -124,16 +124,10 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     /// <summary>Carried by OnCollision* messages, which this stand-in never sends (no rigid bodies).</summary>
-    public class Collision
-    {
-        public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-    }
+    public class Collision { }
 
     public static class Physics
     {
@@ -151,7 +145,7 @@ namespace UnityEngine
                 float t = col.Cast(ray);
                 if (t < 0 || t > maxDistance || t >= best) continue;
                 best = t;
-                hitInfo = new RaycastHit { collider = col, point = ray.GetPoint(t), distance = t };
+                hitInfo = new RaycastHit { collider = col };
             }
             return hitInfo.collider != null;
         }
@@ -162,20 +156,10 @@ namespace UnityEngine
     {
         private static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "Tile", "TileContainer", "Blocker", "Spawner", "GuideMask" };
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
         public static int NameToLayer(string layerName)
         {
             int i = Array.IndexOf(_names, layerName);
             return string.IsNullOrEmpty(layerName) ? -1 : i;
-        }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Length ? _names[layer] : ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
         }
     }
 }

@@ -76,7 +76,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string name) { return Find(name); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
         /// <summary>Enumerates a snapshot of the children, so re-parenting inside the loop is safe.</summary>
         public IEnumerator GetEnumerator() { return new List<Transform>(_children).GetEnumerator(); }
