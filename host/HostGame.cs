@@ -212,6 +212,10 @@ public class HostGame
                 {
                     name = c.containerType == TileContainerTypeEnum.Solid ? "#" : c.containerType == TileContainerTypeEnum.Empty ? "_" : name;
                 }
+                foreach (Tile t in Hits<Tile>(cell, LayerMaskEnum.Spawner))
+                {
+                    name = t.tileType.ToString();
+                }
                 foreach (Tile t in Hits<Tile>(cell, LayerMaskEnum.Tile))
                 {
                     if (t.tileType != TileTypeEnum.Spawner)

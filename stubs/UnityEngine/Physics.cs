@@ -96,6 +96,8 @@ namespace UnityEngine
                 tmax = Math.Min(tmax, t2);
                 if (tmin > tmax + 1e-6) return -1f;
             }
+            // A ray that starts on a box's edge and leaves it does not hit that box.
+            if (tmax <= 1e-4) return -1f;
             return (float)tmin;
         }
     }

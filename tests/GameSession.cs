@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Boots the game in this process through the host's own loop (HostGame), in a fresh data folder, with the
+/// game-server stand-in as its http_proxy. Sessions run one after another (see xunit.runner.json).
+/// </summary>
+public sealed class GameSession : IDisposable
+{
+    private static Process _server;
+    private static int _port;
+    public readonly HostGame Host;
+    public readonly string DataDir;
+
+    public GameSession(bool online = true, string dataDir = null)
+    {
+        DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
+        ResetStatics();
+        Host = new HostGame();
+        Host.Boot();
+    }
+
+    /// <summary>Runs host commands, one per line, and returns what they printed.</summary>
+    public string Run(string commands)
+    {
+        var output = new System.Text.StringBuilder();
+        foreach (string line in commands.Split('\n'))
+            output.Append(Host.Execute(line.Trim()));
+        return output.ToString();
+    }
+
+    public void Dispose()
+    {
+        EngineDriver.Reset();
+    }
+
+    private static int ServerPort()
+    {
+        if (_server != null) return _port;
+        string dll = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
+        var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" 0 --stdin-exit")
+        {
+            RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false
+        };
+        _server = Process.Start(info);
+        string first = _server.StandardOutput.ReadLine();
+        _port = int.Parse(first.Substring(first.LastIndexOf(':') + 1).TrimEnd('/'));
+        _server.OutputDataReceived += (s, e) => { };
+        _server.BeginOutputReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _server.Kill(); } catch (Exception) { } };
+        return _port;
+    }
+
+    /// <summary>
+    /// A new boot in the same process: the engine forgets every object, and the game's and the plug-ins'
+    /// static fields (singletons, static events, caches) go back to their initial values.
+    /// </summary>
+    private static void ResetStatics()
+    {
+        EngineDriver.Reset();
+        foreach (Assembly asm in new[] { typeof(GameManager).Assembly, typeof(LeanTween).Assembly })
+        {
+            foreach (Type t in asm.GetTypes())
+            {
+                if (t.ContainsGenericParameters || t.Namespace == "UnityEngine") continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+            }
+        }
+    }
+}
