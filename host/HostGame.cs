@@ -25,12 +25,18 @@ public class HostGame
 
     /// <summary>
     /// Frames are paced to the wall clock, as the engine runs them, so answers from the network
-    /// arrive at the game time they would; false runs them as fast as they go.
+    /// arrive at the game time they would; false runs them as fast as they go, each frame waiting
+    /// until the requests sent so far have been answered.
     /// </summary>
     public bool RealTime = true;
 
+    private bool _quit;
+
     /// <summary>True after "quit" or Application.Quit.</summary>
-    public bool Quit { get; private set; }
+    public bool Quit
+    {
+        get { return _quit || EngineDriver.QuitRequested; }
+    }
 
     public void Boot()
     {
@@ -63,7 +69,7 @@ public class HostGame
                 case "tap": return Tap(arg);
                 case "drag": return Drag(arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 case "show": return Show();
-                case "quit": Quit = true; break;
+                case "quit": _quit = true; break;
                 default: return "unknown command: " + parts[0];
             }
         }
@@ -71,15 +77,19 @@ public class HostGame
         {
             return parts[0] + ": " + e.Message;
         }
-        Quit |= EngineDriver.QuitRequested;
         return "";
     }
 
+    /// <summary>Advances the frames (paced to the wall clock when RealTime), stopping if the game quits.</summary>
     public void Run(int frames)
     {
         Stopwatch clock = Stopwatch.StartNew();
         for (int i = 1; i <= frames && !EngineDriver.QuitRequested; i++)
         {
+            if (!RealTime)
+            {
+                BestHTTP.HTTPManager.WaitForRequests(10000);
+            }
             EngineDriver.Step();
             int ahead = (int)(i * 1000 / 30 - clock.ElapsedMilliseconds);
             if (RealTime && ahead > 0)
@@ -212,10 +222,6 @@ public class HostGame
                 {
                     name = c.containerType == TileContainerTypeEnum.Solid ? "#" : c.containerType == TileContainerTypeEnum.Empty ? "_" : name;
                 }
-                foreach (Tile t in Hits<Tile>(cell, LayerMaskEnum.Spawner))
-                {
-                    name = t.tileType.ToString();
-                }
                 foreach (Tile t in Hits<Tile>(cell, LayerMaskEnum.Tile))
                 {
                     if (t.tileType != TileTypeEnum.Spawner)
@@ -230,7 +236,7 @@ public class HostGame
                 {
                     name = b.blockerType + (name == "." ? "" : "/" + name);
                 }
-                row.Append(name.PadRight(12));
+                row.Append(name.PadRight(12) + " ");
             }
             sb.Append(row.ToString().TrimEnd() + "\n");
         }

@@ -41,6 +41,14 @@ public class LevelChoose : MonoBehaviour
     }
 
     /// <summary>
+    /// Taps go to the root of the map (BackGroundControl.ChooseLevelHandle), as CloudLock's do.
+    /// </summary>
+    void Start()
+    {
+        GetComponent<tk2dUIItem>().sendMessageTarget = transform.root.gameObject;
+    }
+
+    /// <summary>
     /// The label shows the id as a number, e.g. "007" as 7.
     /// </summary>
     public void SetLevel(PlayerLevelData data)

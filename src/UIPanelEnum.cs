@@ -18,6 +18,7 @@ public enum UIPanelEnum
     FirstChargePanel,
     GiftPanel,
     LevelInfoPanel,
+    LoginPanel,
     LoseTipsPanel,
     MapPanel,
     MenuPanel,

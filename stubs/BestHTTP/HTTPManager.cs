@@ -23,9 +23,23 @@ namespace BestHTTP
 
         public static byte MaxConnectionPerServer { get; set; }
 
+        private static int _inFlight;
+
+        internal static void Started()
+        {
+            System.Threading.Interlocked.Increment(ref _inFlight);
+        }
+
         internal static void Enqueue(HTTPRequest request)
         {
             Finished.Enqueue(request);
+            System.Threading.Interlocked.Decrement(ref _inFlight);
+        }
+
+        /// <summary>For a host that runs frames faster than the clock: waits until every request sent has ended.</summary>
+        public static void WaitForRequests(int millisecondsTimeout)
+        {
+            System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref _inFlight) <= 0, millisecondsTimeout);
         }
 
         /// <summary>Calls the callbacks of the requests that ended since the last call, in the order they ended.</summary>

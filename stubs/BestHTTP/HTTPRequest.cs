@@ -60,6 +60,7 @@ namespace BestHTTP
             }
             State = HTTPRequestStates.Processing;
             _abort = new CancellationTokenSource();
+            HTTPManager.Started();
             CancellationToken token = _abort.Token;
             System.Threading.Tasks.Task.Run(() => RunAsync(token));
             return this;

@@ -128,7 +128,7 @@ namespace UnityEngine
         {
             if (c._go._asset) return;
             _components.Add(c);
-            if (_sceneBuild > 0 && _noFill == 0) _fillList.Add(c);
+            if (_sceneBuild > 0 && _noFill == 0) { Placeholders.Defaults(c); _fillList.Add(c); }
             if (!c._go.activeInHierarchy) return;
             if (_suspend > 0) _awakeQueue.Add(c); else Awake(c);
         }
