@@ -23,6 +23,7 @@ public sealed class GameSession : IDisposable
         Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
         ResetStatics();
         Host = new HostGame();
+        Host.RealTime = false;
         Host.Boot();
     }
 
@@ -51,8 +52,7 @@ public sealed class GameSession : IDisposable
         _server = Process.Start(info);
         string first = _server.StandardOutput.ReadLine();
         _port = int.Parse(first.Substring(first.LastIndexOf(':') + 1).TrimEnd('/'));
-        _server.OutputDataReceived += (s, e) => { };
-        _server.BeginOutputReadLine();
+        new System.Threading.Thread(() => { while (_server.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
         AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _server.Kill(); } catch (Exception) { } };
         return _port;
     }
