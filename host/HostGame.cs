@@ -47,8 +47,8 @@ public class HostGame
     }
 
     /// <summary>
-    /// One command: frames N, seconds S, click NAME, tap NAME, drag X Y Left|Right|Up|Down, show,
-    /// quit. Returns the text to print ("" for none).
+    /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, show,
+    /// pause / resume (the app to the background and back: OnApplicationPause), quit. Returns the text to print ("" for none).
     /// </summary>
     public string Execute(string command)
     {
@@ -69,6 +69,8 @@ public class HostGame
                 case "tap": return Tap(arg);
                 case "drag": return Drag(arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 case "show": return Show();
+                case "pause": EngineDriver.SendApplicationPause(true); break;
+                case "resume": EngineDriver.SendApplicationPause(false); break;
                 case "quit": _quit = true; break;
                 default: return "unknown command: " + parts[0];
             }
@@ -118,13 +120,37 @@ public class HostGame
     /// <summary>EasyTouch's simple tap with the object as pickObject.</summary>
     private string Tap(string name)
     {
-        GameObject go = Find(name, false);
+        string[] xy = name.Split(' ');
+        int x, y;
+        GameObject go = xy.Length == 2 && int.TryParse(xy[0], out x) && int.TryParse(xy[1], out y) ? CellObject(x, y) : Find(name, false);
         if (go == null)
         {
             return "tap: no active object " + name;
         }
         EasyTouch.RaiseSimpleTap(new Gesture { pickObject = go, position = go.transform.position });
+        // A touch is also the mouse's left button for a frame, at the object's point (as cameras here map it).
+        Input.ClickForFrame(go.transform.position);
         return "";
+    }
+
+    /// <summary>Tap X Y: the tile in that board cell, else the cell's container (an item used on a blocker).</summary>
+    private static GameObject CellObject(int x, int y)
+    {
+        TileGameLayout layout = Object.FindObjectOfType<TileGameLayout>();
+        if (layout == null)
+        {
+            return null;
+        }
+        Vector3 cell = Cell(layout, x, y);
+        foreach (Tile t in Hits<Tile>(cell, LayerMaskEnum.Tile))
+        {
+            if (t.tileType != TileTypeEnum.Spawner)
+            {
+                return t.gameObject;
+            }
+        }
+        List<TileContainerBase> containers = Hits<TileContainerBase>(cell, LayerMaskEnum.TileContainer);
+        return containers.Count > 0 ? containers[0].gameObject : null;
     }
 
     /// <summary>
@@ -187,6 +213,17 @@ public class HostGame
             }
             sb.Append("  buttons: " + string.Join(", ", Buttons(panel.gameObject)) + "\n");
         }
+        foreach (ExceptionTran notice in Object.FindObjectsOfType<ExceptionTran>())
+        {
+            if (notice._excLabel != null && notice._excLabel.IsOpen && !string.IsNullOrEmpty(notice._excLabel.text))
+            {
+                sb.Append("notice: " + notice._excLabel.text + "\n");
+            }
+        }
+        if (GuideMapManager.Instance != null)
+        {
+            sb.Append("map guide: " + GuideMapManager.Instance.text.text + "\n");
+        }
         List<string> items = new List<string>();
         foreach (tk2dUIItem item in Object.FindObjectsOfType<tk2dUIItem>())
         {
@@ -204,7 +241,26 @@ public class HostGame
         {
             AppendBoard(sb, layout);
         }
+        TileGameManager m = Object.FindObjectOfType<TileGameManager>();
+        if (m != null && m.levelInfoData != null && m.levelInfoData.levelType == LevelEnum.Battle && Object.FindObjectOfType<MenuPanel>() != null)
+        {
+            AppendBattle(sb, m, Object.FindObjectOfType<MenuPanel>());
+        }
         return sb.ToString();
+    }
+
+    /// <summary>Blood and anger counts, the bars' fill, and the princess's and the enemy's states.</summary>
+    private static void AppendBattle(StringBuilder sb, TileGameManager m, MenuPanel menu)
+    {
+        PrincessStateMachine p = Object.FindObjectOfType<PrincessStateMachine>();
+        WitchStateMachine w = Object.FindObjectOfType<WitchStateMachine>();
+        Func<LabelUpTool, string> fill = t => t.GetComponentInChildren<UISprite>().fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
+        sb.Append("battle: princess blood " + m.hamsterBlood + "/" + m.levelInfoData.hamsterBlood + " (bar " + fill(menu._hamsterTool) + "), enemy blood "
+            + m.enemyBlood + "/" + m.levelInfoData.enemyBlood + " (bar " + fill(menu._enemyTool) + ")\n");
+        sb.Append("anger: princess " + m.princessCollectionCount + " (bar " + fill(menu._hamsterAngryTool) + "), enemy " + m.witchCollectionCount
+            + " (bar " + fill(menu._enemyAngryTool) + ")\n");
+        sb.Append("states: princess " + (p != null && p.currentState != null ? p.currentStateName.ToString() : "-")
+            + ", enemy " + (w != null && w.currentState != null ? w.currentStateName.ToString() : "-") + "\n");
     }
 
     private static void AppendBoard(StringBuilder sb, TileGameLayout layout)
@@ -229,6 +285,9 @@ public class HostGame
                         string sprite = t.tileSprite != null ? t.tileSprite.spriteName : null;
                         name = !string.IsNullOrEmpty(sprite) ? sprite : t.tileType == TileTypeEnum.Normal ? t.tileElementType.ToString() : t.tileType.ToString();
                         name = name.StartsWith("Tile") && name.Length > 4 ? name.Substring(4) : name;
+                        // The count a tile shows on itself (colour star hits, time bomb moves, time bonus).
+                        string label = t.TileLabel != null ? t.TileLabel.text : null;
+                        name += (string.IsNullOrEmpty(label) || label.Trim().Length == 0 ? "" : ":" + label.Trim()) + (t.isBlocked ? "(grey)" : "");
                         break;
                     }
                 }
@@ -239,6 +298,13 @@ public class HostGame
                 row.Append(name.PadRight(12) + " ");
             }
             sb.Append(row.ToString().TrimEnd() + "\n");
+        }
+        // The hint: the tiles of a possible move play their hint animation once the board has been idle long enough.
+        List<Tile> hints = Field(manager, "hintTiles") as List<Tile>;
+        if (hints != null && hints.Count > 0 && Field(manager, "_animationStarted") is bool shown && shown)
+        {
+            GFRectGrid grid = layout.GetComponent<GFRectGrid>();
+            sb.Append("hint:" + string.Concat(hints.ConvertAll(t => { Vector3 g = grid.WorldToGrid(t.transform.position); return " " + (int)Math.Round(g.x) + "," + (int)Math.Round(-g.y); })) + "\n");
         }
     }
 

@@ -168,11 +168,12 @@ public abstract class TileBehaviour : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Kinds that need per-frame work (spawner, time bonus, colour star, sand, ...) get it here.
+	/// Kinds that need per-frame work (spawner, time bonus, colour star, sand, ...) get it here, while
+	/// at rest: sand's work puts it back to rest, which would undo its clearing.
 	/// </summary>
 	protected void Update()
 	{
-		if (_currentTile != null)
+		if (_currentTile != null && _currentTile.TestStationaryState())
 		{
 			_currentTile.Update();
 		}

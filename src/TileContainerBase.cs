@@ -915,7 +915,7 @@ public class TileContainerBase : MonoBehaviour
         Boolean _hasRegistered = false;
         if (OnTileNeighbourDestroiedEvent != null) {
             foreach (System.Delegate action in OnTileNeighbourDestroiedEvent.GetInvocationList()) {
-                if (action == testFunction) {
+                if (action.Equals(testFunction)) {
                     _hasRegistered = true;
                 }
             }

@@ -1926,7 +1926,7 @@ public class TileGameManager : MonoBehaviour
         {
             foreach (var curr in this.OnMoveFinishedEvent.GetInvocationList())
             {
-                if (curr == testFunction)
+                if (curr.Equals(testFunction))
                 {
                     registered = true;
                     break;

@@ -8,8 +8,10 @@ public class BootTests
     {
         using (GameSession game = new GameSession())
         {
+            Assert.Contains("buttons: \n", game.Run("show"));
             Assert.Contains("buttons: GuestButton", game.Run("seconds 3\nshow"));
-            string map = game.Run("click GuestButton\nseconds 5\nshow");
+            Assert.Contains("hidden or disabled", game.Run("click GuestButton\nclick GuestButton"));
+            string map = game.Run("seconds 5\nshow");
             Assert.Contains("scene UITest", map);
             Assert.Contains("_coinLabel: 88", map);
             Assert.Contains("_livesLabel: 5", map);

@@ -11,6 +11,9 @@ using UnityEngine;
 public sealed class GameSession : IDisposable
 {
     private static Process _server;
+
+    /// <summary>The server's game config ({"pid": {...}}), read at each request; no file: the game uses its own.</summary>
+    public static readonly string ServerConfigFile = Path.Combine(Path.GetTempPath(), "game-test-config-" + Environment.ProcessId + ".json");
     private static int _port;
     public readonly HostGame Host;
     public readonly string DataDir;
@@ -45,7 +48,7 @@ public sealed class GameSession : IDisposable
     {
         if (_server != null) return _port;
         string dll = Path.Combine(AppContext.BaseDirectory, "GameServer.dll");
-        var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" 0 --stdin-exit")
+        var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" 0 --stdin-exit --config \"" + ServerConfigFile + "\"")
         {
             RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false
         };

@@ -34,12 +34,15 @@ public class CmBillingAndroid
         return true;
     }
 
+    /// <summary>The SDK's "more games" page: one log line.</summary>
     public void ShowMoreGames()
     {
+        Debug.Log("CmBillingAndroid.ShowMoreGames");
     }
 
-    /// <summary>The exit dialog needs a player's answer that never comes: nothing happens.</summary>
+    /// <summary>The exit dialog needs a player's answer that never comes: one log line, nothing else.</summary>
     public void ExitWithUI()
     {
+        Debug.Log("CmBillingAndroid.ExitWithUI");
     }
 }

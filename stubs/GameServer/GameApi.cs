@@ -152,6 +152,7 @@ public class GameApi
         {
             d["levelpackage"] = string.Join(",", rec.LevelPackages);
         }
+        d["packs"] = PlayerRecord.LevelPacks;
         d["new_user"] = isNew ? "1" : "0";
         d["bindingmatch"] = binding ? "1" : "0";
         d["firstpay"] = rec.FirstPay;

@@ -15,6 +15,8 @@ public class PlayerRecord
     public const string StarterTools = "1_1,2_1,3_1,4_1,5_1,7_1,9_1,12_1";
     public const string StarterAreaLock = "01_1,02_0,03_0,04_0,05_0";
     public const int CalendarDays = 7;
+    /// <summary>Level gift packages (login "packs", a JSON string): level → "itemId_count;itemId_count".</summary>
+    public const string LevelPacks = "{\"1\":\"4_1;8_1\",\"3\":\"9_1\"}";
 
     public string UserId;
     public string Uuid = string.Empty;

@@ -1,5 +1,6 @@
-// Stand-in for ShareSDK: cn.sharesdk.unity3d (no share service: calls do nothing and report nothing back).
+// Stand-in for ShareSDK: cn.sharesdk.unity3d (no share service: calls report nothing back; open and the callback object log a line).
 using System.Collections;
+using UnityEngine;
 
 namespace cn.sharesdk.unity3d
 {
@@ -29,10 +30,12 @@ namespace cn.sharesdk.unity3d
     {
         public static void open(string appKey)
         {
+            Debug.Log("ShareSDK.open(" + appKey + ")");
         }
 
         public static void setCallbackObjectName(string objectName)
         {
+            Debug.Log("ShareSDK.setCallbackObjectName(" + objectName + ")");
         }
 
         public static void setPlatformConfig(PlatformType type, Hashtable configInfo)

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy SDK: TapjoyUnity.Tapjoy (never connects; tracking calls log one line each).
+// Stand-in for the Tapjoy SDK: TapjoyUnity.Tapjoy (never connects; connect and tracking calls log one line each).
 using System;
 using UnityEngine;
 
@@ -27,6 +27,7 @@ namespace TapjoyUnity
         /// <summary>No service to reach: no connect event follows.</summary>
         public static void Connect()
         {
+            Debug.Log("Tapjoy.Connect");
         }
 
         public static void ShowOffers()

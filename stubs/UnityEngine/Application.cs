@@ -171,13 +171,14 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
     }
 
-    /// <summary>No Java here: calls do nothing and return default values; GetStatic of an object gives a blank
-    /// object so chained calls go on. Nothing ever calls back.</summary>
+    /// <summary>No Java here: calls log a line, do nothing and return default values; GetStatic of an object gives
+    /// a blank object so chained calls go on. Nothing ever calls back.</summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public void CallStatic(string methodName, params object[] args) { }
+        private readonly string _className;
+        public AndroidJavaObject(string className, params object[] args) { _className = className; }
+        public void Call(string methodName, params object[] args) { Debug.Log("java " + _className + "." + methodName + "(" + string.Join(", ", args) + ")"); }
+        public void CallStatic(string methodName, params object[] args) { Call(methodName, args); }
         public T GetStatic<T>(string fieldName)
         {
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(fieldName);

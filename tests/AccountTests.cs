@@ -1,0 +1,265 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// M3-M5, M25, M29-M31: Facebook login and the data merge, about-us and customer service, the version
+/// check, settings, the map guide, saving and restoring progress, and the login's merge rules.
+/// </summary>
+public class AccountTests
+{
+    private const string Login = "seconds 3\nclick GuestButton\nseconds 5";
+
+    [Fact]
+    public void FacebookLoginWithoutAnAnswerTimesOutBackToTheButtons()
+    {
+        using (GameSession game = Boot(null, facebook: true))
+        {
+            Assert.Contains("buttons: GuestButton, FacebookButton", game.Run("seconds 3\nshow"));
+            Assert.Contains("hidden or disabled", game.Run("click FacebookButton\nclick FacebookButton"));
+            Assert.Contains("buttons: \n", game.Run("seconds 4\nshow"));
+            string back = game.Run("seconds 2\nshow");
+            Assert.Contains("buttons: GuestButton, FacebookButton", back);
+            Assert.Contains("notice: Network connection needed", back);
+        }
+    }
+
+    [Fact]
+    public void FacebookLoginAsksWhichDataToKeepWhenAGuestHadPlayed()
+    {
+        string dir;
+        string id = "fb" + Guid.NewGuid().ToString("N");
+        using (GameSession game = Boot(null, facebook: true))
+        {
+            dir = game.DataDir;
+            FacebookLogin(game, id);
+            Assert.Contains("scene UITest", game.Run("show"));
+        }
+        using (GameSession game = Boot(dir, facebook: true))
+        {
+            // The Facebook session check never answers: after its 3 s the plain login list, no switch buttons.
+            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("seconds 4\nshow"));
+            Assert.Contains("_coinLabel: 73", game.Run("click GuestButton\nseconds 5\nclick _shopButton\nseconds 1\nclick ItemComponent3\nseconds 1\nshow"));
+        }
+        using (GameSession game = Boot(dir, facebook: true))
+        {
+            FacebookLogin(game, id);
+            string ask = game.Run("show");
+            Assert.Contains("panel DataRemindPanel", ask);
+            Assert.DoesNotContain("scene UITest", ask);
+            string map = game.Run("click localButton\nseconds 5\nshow");
+            Assert.Contains("scene UITest", map);
+            Assert.Contains("_coinLabel: 73", map);
+        }
+    }
+
+    [Fact]
+    public void AboutUsOnTheLoginScreenAndCustomerServiceWhenPaymentIsOff()
+    {
+        using (GameSession game = Boot(null, channel: "EGame"))
+        {
+            Assert.Contains("版本：1.1.3", game.Run("seconds 3\nclick aboutUsButton\nseconds 1\nshow"));
+            Assert.DoesNotContain("panel AboutUsPanel", game.Run("click _confirmButton\nseconds 1\nshow"));
+        }
+        try
+        {
+            ServerConfig("canPay", "0");
+            using (GameSession game = new GameSession())
+            {
+                Assert.DoesNotContain("aboutUsButton", game.Run("seconds 3\nshow"));
+                string shop = game.Run("click GuestButton\nseconds 5\nclick _shopButton\nseconds 1\nclick _coinButton\nseconds 1\nclick CoinComponent1\nseconds 1\nshow");
+                Assert.Contains("panel CustomerServicePanel", shop);
+                Assert.DoesNotContain("panel CustomerServicePanel", game.Run("click _yesButton\nseconds 1\nshow"));
+            }
+        }
+        finally
+        {
+            File.Delete(GameSession.ServerConfigFile);
+        }
+    }
+
+    [Fact]
+    public void ANewerServerVersionAsksForTheUpdateBeforeTheDailyReward()
+    {
+        try
+        {
+            ServerConfig("version", "2.0.0");
+            using (GameSession game = new GameSession())
+            {
+                string map = game.Run(Login + "\nshow");
+                Assert.Contains("_descriptionLabel: Version 2.0.0 is required. Please update.", map);
+                Assert.DoesNotContain("panel DailyLandingPanel", map);
+                Assert.Contains("panel DailyLandingPanel", game.Run("click _closeButton\nseconds 3\nshow"));
+            }
+            ServerConfig("version", "1.4.0");
+            using (GameSession game = new GameSession())
+            {
+                Assert.Contains("_descriptionLabel: Version 1.4.0 is available.", game.Run(Login + "\nshow"));
+            }
+        }
+        finally
+        {
+            File.Delete(GameSession.ServerConfigFile);
+        }
+    }
+
+    [Fact]
+    public void SettingsAreSavedAsThreeCharactersAndReadBackOnTheNextStart()
+    {
+        string dir;
+        using (GameSession game = new GameSession())
+        {
+            dir = game.DataDir;
+            game.Run(Login + "\nclick _settingButton\nseconds 1\nclick _soundButton\nclick _soundButton\nclick _notifyButton\nseconds 1");
+            Assert.Equal("100", EasySaveManager.LoadCommonString("CommonInfo", "PlayerSetInfo"));
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            game.Run(Login);
+            GameManager.SettingEnableStruct set = GameManager.Instance().GetPlayerSetting();
+            Assert.True(set.musicEnable && !set.soundEnable && !set.notifyEnable);
+            Assert.True(Object.FindObjectOfType<SettingComponent>()._notifyEnable.enabled);
+        }
+    }
+
+    [Fact]
+    public void TheMapGuideOfLevelNineShowsOnce()
+    {
+        string dir;
+        using (GameSession game = new GameSession())
+        {
+            dir = game.DataDir;
+            game.Run(Login);
+            for (int level = 1; level <= 8; level++)
+            {
+                Server("level", "level=" + level + "&star=3&score=90000");
+            }
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            string first = game.Run(Login + "\nclick _closeButton\nseconds 1\nclick TkChooseLevel-8\nseconds 2\nshow");
+            Assert.Contains("_levelLabel: Level 9", first);
+            Assert.Contains("map guide: You got a Rainbow Potion!", first);
+            string again = game.Run("click shipPanel\nseconds 1\nclick _closeButton\nseconds 1\nclick TkChooseLevel-8\nseconds 2\nshow");
+            Assert.Contains("_levelLabel: Level 9", again);
+            Assert.DoesNotContain("map guide", again);
+        }
+    }
+
+    [Fact]
+    public void ProgressMadeOfflineComesBackAndItsQueuedRequestsReachTheServer()
+    {
+        string dir;
+        using (GameSession game = new GameSession())
+        {
+            dir = game.DataDir;
+            game.Run(Login);
+        }
+        using (GameSession game = new GameSession(online: false, dataDir: dir))
+        {
+            string level = game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick _shopButton\nseconds 1\nclick ItemComponent3\nseconds 1"
+                + "\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\nclick TkChooseLevel-0\nseconds 1\nclick _startButton\nseconds 5\nshow");
+            Assert.Contains("scene Lv_001", level);
+            Assert.NotEmpty(EasySaveManager.LoadCommonStringList("ConsumptionRequest", "ConsumptionRequest"));
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            string map = game.Run(Login + "\nshow");
+            Assert.Contains("_coinLabel: 73", map);
+            Assert.Contains("_livesLabel: 4", map);
+            // The server's tools and energy are taken at login: they hold the offline changes only if the queue was replayed.
+            Assert.Contains("4_2", EasySaveManager.LoadString(SystemInfo.deviceUniqueIdentifier, "PlayerInfo", "Item"));
+            Assert.Empty(EasySaveManager.LoadCommonStringList("ConsumptionRequest", "ConsumptionRequest"));
+            Assert.Equal("", EasySaveManager.LoadCommonString("EnergyRequest", "EnergyRequest"));
+        }
+    }
+
+    [Fact]
+    public void LoginMergeKeepsTheLowerCoinsTheHigherEnergySizeAndTheBestLevels()
+    {
+        string dir;
+        using (GameSession game = new GameSession())
+        {
+            dir = game.DataDir;
+            game.Run(Login);
+            Server("addcoins", "coin=-50");
+            Server("energysize", "energysize=7");
+            Server("level", "level=1&star=3&score=90000");
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            string map = game.Run(Login + "\nshow");
+            Assert.Contains("_coinLabel: 38", map);
+            Assert.Contains("_starLabel: 3/27", map);
+            Assert.Equal(7, EasySaveManager.LoadInt(SystemInfo.deviceUniqueIdentifier, "PlayerInfo", "EnergySize"));
+        }
+    }
+
+    [Fact]
+    public void PlayerSettingStringIsMusicSoundNotify()
+    {
+        using (GameSession game = new GameSession(online: false))
+        {
+            GameManager.Instance().SavePlayerSetting(new GameManager.SettingEnableStruct { musicEnable = false, soundEnable = true, notifyEnable = true });
+            Assert.Equal("011", EasySaveManager.LoadCommonString("CommonInfo", "PlayerSetInfo"));
+            GameManager.SettingEnableStruct set = GameManager.Instance().GetPlayerSetting();
+            Assert.True(!set.musicEnable && set.soundEnable && set.notifyEnable);
+        }
+    }
+
+    /// <summary>A boot with the device's Facebook app and the build's billing channel set (host settings GAME_FACEBOOK, GAME_CHANNEL).</summary>
+    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null)
+    {
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK", facebook ? "1" : null);
+        Environment.SetEnvironmentVariable("GAME_CHANNEL", channel);
+        try
+        {
+            return new GameSession(true, dataDir);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_FACEBOOK", null);
+            Environment.SetEnvironmentVariable("GAME_CHANNEL", null);
+        }
+    }
+
+    /// <summary>Taps Facebook, and the Facebook app answers as the player with that id (the game's platform has no SDK that would).</summary>
+    private static void FacebookLogin(GameSession game, string id)
+    {
+        game.Run("seconds 4\nclick FacebookButton\nframes 1");
+        SocialPlatformBase platform = SocialPlatformManager.GetInstance().currentPlatform;
+        Raise(platform, "OnUserLoggedIn");
+        Raise(platform, "OnUserInfoArrived", new SocialPlayerInfo { id = id, nickName = "fb", profilePictureAddress = "http://graph.example/" + id });
+        game.Run("seconds 5");
+    }
+
+    private static void Raise(object source, string name, params object[] args)
+    {
+        Delegate handlers = (Delegate)typeof(SocialPlatformBase).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(source);
+        handlers.DynamicInvoke(args);
+    }
+
+    /// <summary>A request of this device's player to the game server, as another copy of the game would send it.</summary>
+    private static void Server(string endpoint, string query)
+    {
+        using (HttpClient http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")) }))
+        {
+            string answer = http.GetStringAsync("http://game-api.example/game/htdocs/index.php/api/" + endpoint + "?openid=&uuid=" + SystemInfo.deviceUniqueIdentifier + "&" + query).Result;
+            Assert.Equal("{\"status\":1}", answer);
+        }
+    }
+
+    /// <summary>The server's config for this build: the game's own with one value changed.</summary>
+    private static void ServerConfig(string key, string value)
+    {
+        JsonObject config = JsonNode.Parse(File.ReadAllText(Path.Combine(EngineDriver.ResourcesRoot, "GameConfig/Android.txt"))).AsObject();
+        config[key] = value;
+        File.WriteAllText(GameSession.ServerConfigFile, new JsonObject { ["0"] = config }.ToJsonString());
+    }
+}
