@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Asks before using an owned lives item. From the level info panel the item is used at once and
 /// the level starts; from the lose panel the level info panel opens again to use it on Play; from
-/// the backpack it adds lives unless they are full. Close only hides.
+/// the backpack it adds lives unless they are full. Close only hides, except in a level that ran
+/// out (extra moves or a revive), where yes uses the item and close loses the level.
 /// </summary>
 public class SureUsePanel : GameBasePanel
 {
@@ -37,6 +38,22 @@ public class SureUsePanel : GameBasePanel
         }
         canClickOrDrag = false;
         PanelController.HidePanel(UIPanelEnum.SureUsePanel);
+        if (_windowInfo.discernPanel == UIPanelEnum.MenuPanel)
+        {
+            // Offered by the level on running out: yes uses the item there, close gives up.
+            if (_yesButton.gameObject == go)
+            {
+                ItemStateDate inGame = new ItemStateDate();
+                inGame.useInGame = true;
+                GameManager.Instance().ItemSystem.UseItem(type, inGame);
+            }
+            else
+            {
+                ConditionManager.Instance.inUsingItem = false;
+                ConditionManager.Instance.EndGameDirectly(false);
+            }
+            return;
+        }
         if (_yesButton.gameObject != go || !isLife)
         {
             return;

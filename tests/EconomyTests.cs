@@ -179,7 +179,7 @@ public class EconomyTests
                 string offer = game.Run("seconds 1\nclick _sureButton\nseconds 1\nshow");
                 Assert.Contains(round == 0 ? "panel SureUsePanel" : "panel SureBuyPanel", offer);
                 Assert.Contains("panel LevelInfoPanel", game.Run("click _yesButton\nseconds 1\nshow"));
-                Assert.Contains("scene Lv_001", game.Run("click _startButton\nseconds 8\nshow"));
+                Assert.Contains("scene Lv_001", game.Run("click _startButton\nseconds 6\nshow"));
                 Assert.False(Items.HasItem(ItemType.FiveMoreLife));
                 Assert.Equal(0, Energy.GetCurrentEnergyCount());
             }

@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// G6-G9: blockers, special tiles, the end of a level and in-game items, played on the layouts of
+/// levels 5, 8, 10, 12 and 13 (host/Levels); then the goal and star rules.
+/// </summary>
+public class GoalTests
+{
+    /// <summary>A guest profile made by a first start, then a second start with every level open (the game's own switch), at level n.</summary>
+    private static GameSession OpenLevel(int n)
+    {
+        string dir;
+        using (GameSession first = new GameSession(online: false))
+        {
+            first.Run("seconds 10\nclick GuestButton\nseconds 5");
+            dir = first.DataDir;
+        }
+        GameSession game = new GameSession(online: false, dataDir: dir);
+        Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
+        game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 5");
+        return game;
+    }
+
+    /// <summary>The cells of board row y as show prints them.</summary>
+    private static string[] Row(string show, int y)
+    {
+        string line = show.Split('\n').Last(l => l.StartsWith("  " + y + " "));
+        return line.Substring(4).Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    /// <summary>A level record in the save: the file named after the level under the account's folder.</summary>
+    private static string Record(GameSession game, string id)
+    {
+        return File.ReadAllText(Directory.GetFiles(Path.Combine(game.DataDir, "Resources"), id + ".bytes", SearchOption.AllDirectories)[0]);
+    }
+
+    [Fact]
+    public void G6_BlockersTakeTheirHitsAndTheIceAndStoneCountsFeedTheGoals()
+    {
+        using (GameSession game = OpenLevel(10))
+        {
+            string before = game.Run("show");
+            Assert.Contains("_collLabel: 3", before);
+            Assert.Contains("_collLabel: 5", before);
+            // The caged tile cannot be swapped.
+            Assert.Contains("moves used 0", game.Run("drag 1 3 Right\nseconds 2\nshow"));
+            string after = game.Run("drag 3 4 Up\nseconds 4\nshow");
+            Assert.Contains("moves used 1", after);
+            Assert.Equal(new[] { "CrackedStone", "SpecialStone" }, new[] { Row(after, 2)[1], Row(after, 2)[3] });
+            Assert.DoesNotContain("Stone", Row(after, 2)[2]);
+            Assert.StartsWith("Ice/", Row(after, 3)[3]);
+            Assert.DoesNotContain("Cage", after);
+            Assert.DoesNotContain("QuickSand", after);
+            Assert.DoesNotContain("HeavyIce", after);
+            // Ice left: 3 - (ice + heavy ice turned to ice); stone left: 5 - (stone cracked + cracked removed + rock hit).
+            Assert.Contains("_collLabel: 1", after);
+            Assert.Contains("_collLabel: 2", after);
+            // The evil eye greys its neighbours after an odd move.
+            Assert.EndsWith("(grey)", Row(after, 5)[4]);
+        }
+    }
+
+    [Fact]
+    public void G7_TimeBonusAddsFiveSecondsDiscolourTurnsAndTheBombEndsTheLevel()
+    {
+        using (GameSession game = OpenLevel(5))
+        {
+            string before = game.Run("show");
+            Assert.Equal("TimedBombSun:2", Row(before, 2)[2]);
+            Assert.Equal("Fire:+5", Row(before, 3)[2]);
+            Assert.Equal("Flower", Row(before, 5)[1]);
+            string after = game.Run("drag 3 4 Up\nseconds 4\nshow");
+            Assert.DoesNotContain(":+5", after);
+            Assert.Contains("TimedBombSun:1", after);
+            Assert.NotEqual("Flower", Row(after, 5)[1]);
+            // 60 s, 4 s played, +5 s.
+            Assert.Contains("_typeCountLabel: 61", after);
+            Assert.Contains("panel LoseTipsPanel", game.Run("drag 4 5 Right\nseconds 4\nshow"));
+        }
+    }
+
+    [Fact]
+    public void G7_AnItemReachingTheGroundIsCollectedAndWinsTheCollectLevel()
+    {
+        using (GameSession game = OpenLevel(8))
+        {
+            Assert.Contains("FryingPan", game.Run("show"));
+            string after = game.Run("drag 2 5 Left\nseconds 12\nshow");
+            Assert.DoesNotContain("FryingPan", after);
+            Assert.Contains("_collLabel: 0", after);
+            Assert.Contains("panel WinTipsPanel", after);
+        }
+    }
+
+    [Fact]
+    public void G8_WinSavesScoreAndStarsAddsALifeAndUnlocksTheNextLevel()
+    {
+        using (GameSession game = OpenLevel(12))
+        {
+            Assert.Contains("\"locked\": \"1\"", Record(game, "013"));
+            string won = game.Run("drag 3 4 Up\nseconds 4\nshow");
+            Assert.Contains("panel WinTipsPanel", won);
+            Assert.Contains("_levelLabel: Level 12", won);
+            string record = Record(game, "012");
+            Assert.Contains("\"passed\": \"1\"", record);
+            Assert.Contains("\"star\": \"1\"", record);
+            Assert.Contains("\"highScore\": \"60\"", record);
+            Assert.Contains("\"locked\": \"0\"", Record(game, "013"));
+            // The level cost one life, the win gives it back.
+            Assert.Contains("_livesLabel: 5", game.Run("click _closeButton\nseconds 5\nshow"));
+        }
+    }
+
+    [Fact]
+    public void G8_OutOfMovesOffersFiveMoreMovesThenTheLosePanel()
+    {
+        using (GameSession game = OpenLevel(13))
+        {
+            Assert.Contains("panel SureUsePanel", game.Run("drag 3 4 Up\nseconds 4\nshow"));
+            string lost = game.Run("click _closeButton\nseconds 2\nshow");
+            Assert.Contains("panel LoseTipsPanel", lost);
+            Assert.Contains("_levelLabel: Level 13", lost);
+        }
+    }
+
+    [Fact]
+    public void G8_TakingTheFiveMoreMovesOfferPlaysOn()
+    {
+        using (GameSession game = OpenLevel(13))
+        {
+            game.Run("drag 3 4 Up\nseconds 4");
+            string on = game.Run("click _yesButton\nseconds 2\nshow");
+            Assert.Contains("_typeCountLabel: 5", on);
+            Assert.DoesNotContain("TipsPanel", on);
+            Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.FiveMoreSteps));
+        }
+    }
+
+    [Fact]
+    public void G8_ATimedLevelIsLostWhenTheClockRunsOut()
+    {
+        using (GameSession game = OpenLevel(5))
+        {
+            // The clock starts with the first move; 60 s plus the bonus's 5.
+            Assert.DoesNotContain("LoseTipsPanel", game.Run("drag 3 4 Up\nseconds 55\nshow"));
+            Assert.Contains("panel LoseTipsPanel", game.Run("seconds 15\nshow"));
+        }
+    }
+
+    [Fact]
+    public void G9_InGameItemsEachTakeOneFromTheBackpack()
+    {
+        using (GameSession game = OpenLevel(10))
+        {
+            ItemSystem items = GameManager.Instance().ItemSystem;
+            // Hammer on the colour star: one of its two hits.
+            string hammered = game.Run("click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 1 4\nseconds 3\nshow");
+            Assert.Equal("StartTree:1", Row(hammered, 4)[1]);
+            Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
+            // None left: the buy panel instead.
+            Assert.Contains("panel SureBuyPanel", game.Run("click LevelItemComponent-1\nframes 3\nshow"));
+            game.Run("click _closeButton\nframes 10");
+            string crossed = game.Run("click LevelItemComponent-3\nframes 3\nclick useButton\nframes 10\ntap 4 1\nseconds 3\nshow");
+            Assert.Equal("FlowerTSpecial", Row(crossed, 1)[4]);
+            string striped = game.Run("click LevelItemComponent-2\nframes 3\nclick useButton\nframes 10\ntap 4 0\nframes 3\nclick _horizatolButton\nseconds 3\nshow");
+            Assert.Equal("TreeHorizontalSpecial", Row(striped, 0)[4]);
+            Assert.Contains("_typeCountLabel: 35", game.Run("click LevelItemComponent-0\nframes 3\nclick useButton\nseconds 2\nshow"));
+            Assert.Equal(0, items.GetItemCount(ItemType.CrossMagicStick) + items.GetItemCount(ItemType.HorizontalMagicStick) + items.GetItemCount(ItemType.FiveMoreSteps));
+            Assert.Contains("moves used 0", striped);
+        }
+    }
+
+    [Fact]
+    public void StarsFollowTheThreeThresholds()
+    {
+        using (GameSession game = new GameSession(online: false))
+        {
+            TileGameManager manager = Object.FindObjectOfType<TileGameManager>();
+            List<StarStageModel> stages = new[] { 100, 200, 300 }.Select(s => new StarStageModel { starScore = s }).ToList();
+            Assert.Equal(new[] { 0, 1, 1, 2, 3, 3 }, new[] { 99, 100, 199, 200, 300, 5000 }.Select(s => manager.GetStarCount(s, stages)));
+            Assert.Equal(0, manager.GetStarCount(5000, stages.Take(2).ToList()));
+        }
+    }
+
+    [Fact]
+    public void GoalsCompareTheRunningCountsWithTheTargets()
+    {
+        WinConditionData goal = new WinConditionData { moves = 2, scores = 100, iceDestroiedCount = 3 };
+        goal.itemList.Add(new ItemCollectModel { itemType = ItemTypeEnum.FryingPan, itemCount = 2 });
+        Assert.False(goal.ScoreSimple());
+        goal.TestResult(new WinConditionData { moves = 2, scores = 100 });
+        Assert.False(goal.HasMoves);
+        Assert.True(goal.IsAchieveScore);
+        // Five more moves raise the limit against the moves already used.
+        goal.moves += 5;
+        Assert.True(goal.HasMoves);
+        goal.TestIceResult(2);
+        Assert.False(goal.IsAchieveIceDestroied);
+        goal.TestIceResult(3);
+        Assert.True(goal.IsAchieveIceDestroied);
+        goal.TestCollectResult(new List<ItemCollectModel> { new ItemCollectModel { itemType = ItemTypeEnum.FryingPan, itemCount = 1 }, new ItemCollectModel { itemType = ItemTypeEnum.Cake, itemCount = 5 } });
+        Assert.False(goal.IsAchieveItem);
+        goal.TestCollectResult(new List<ItemCollectModel> { new ItemCollectModel { itemType = ItemTypeEnum.FryingPan, itemCount = 2 } });
+        Assert.True(goal.IsAchieveItem);
+        WinConditionData timed = new WinConditionData { timeRemain = 60 };
+        timed.TestTimeResult(59);
+        Assert.True(timed.HasTimes);
+        timed.TestTimeResult(60);
+        Assert.False(timed.HasTimes);
+        Assert.True(new WinConditionData { scores = 100 }.ScoreSimple());
+    }
+}
