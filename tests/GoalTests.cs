@@ -56,6 +56,9 @@ public class GoalTests
             Assert.DoesNotContain("Cage", after);
             Assert.DoesNotContain("QuickSand", after);
             Assert.DoesNotContain("HeavyIce", after);
+            // The double obstacle took one of its two hits; every cleared cell was refilled (slides too).
+            Assert.StartsWith("DoubleObstacle", Row(after, 4)[2]);
+            Assert.DoesNotContain(".", Enumerable.Range(0, 6).SelectMany(y => Row(after, y)));
             // Ice left: 3 - (ice + heavy ice turned to ice); stone left: 5 - (stone cracked + cracked removed + rock hit).
             Assert.Contains("_collLabel: 1", after);
             Assert.Contains("_collLabel: 2", after);
@@ -77,41 +80,32 @@ public class GoalTests
             Assert.DoesNotContain(":+5", after);
             Assert.Contains("TimedBombSun:1", after);
             Assert.NotEqual("Flower", Row(after, 5)[1]);
-            // 60 s, 4 s played, +5 s.
-            Assert.Contains("_typeCountLabel: 61", after);
+            // 60 s, 3 whole seconds counted since the move, +5 s.
+            Assert.Contains("_typeCountLabel: 62", after);
             Assert.Contains("panel LoseTipsPanel", game.Run("drag 4 5 Right\nseconds 4\nshow"));
         }
     }
 
     [Fact]
-    public void G7_AnItemReachingTheGroundIsCollectedAndWinsTheCollectLevel()
+    public void G8_CollectingTheItemWinsAfterTheAwardTimeSavesStarsGivesALifeBackAndUnlocksTheNextLevel()
     {
         using (GameSession game = OpenLevel(8))
         {
             Assert.Contains("FryingPan", game.Run("show"));
-            string after = game.Run("drag 2 5 Left\nseconds 12\nshow");
-            Assert.DoesNotContain("FryingPan", after);
-            Assert.Contains("_collLabel: 0", after);
-            Assert.Contains("panel WinTipsPanel", after);
-        }
-    }
-
-    [Fact]
-    public void G8_WinSavesScoreAndStarsAddsALifeAndUnlocksTheNextLevel()
-    {
-        using (GameSession game = OpenLevel(12))
-        {
-            Assert.Contains("\"locked\": \"1\"", Record(game, "013"));
-            string won = game.Run("drag 3 4 Up\nseconds 4\nshow");
+            Assert.Contains("\"locked\": \"1\"", Record(game, "009"));
+            // The match below lets the item fall to the ground row, where it is collected.
+            string won = game.Run("drag 2 5 Left\nseconds 12\nshow");
+            Assert.DoesNotContain("FryingPan", won);
+            Assert.Contains("_collLabel: 0", won);
             Assert.Contains("panel WinTipsPanel", won);
-            Assert.Contains("_levelLabel: Level 12", won);
-            string record = Record(game, "012");
-            Assert.Contains("\"passed\": \"1\"", record);
-            Assert.Contains("\"star\": \"1\"", record);
-            Assert.Contains("\"highScore\": \"60\"", record);
-            Assert.Contains("\"locked\": \"0\"", Record(game, "013"));
+            Assert.Contains("_levelLabel: Level 8", won);
+            // Award time: the 4 moves left became line specials and fired, 160 + 1020 points, 2 stars (60, 1000, 3000).
+            Assert.Contains("_scoreLabel: 1180", won);
+            string record = Record(game, "008");
+            Assert.True(record.Contains("\"passed\": \"1\"") && record.Contains("\"star\": \"2\"") && record.Contains("\"highScore\": \"1180\""), record);
+            Assert.Contains("\"locked\": \"0\"", Record(game, "009"));
             // The level cost one life, the win gives it back.
-            Assert.Contains("_livesLabel: 5", game.Run("click _closeButton\nseconds 5\nshow"));
+            string map = game.Run("click _closeButton\nseconds 5\nshow"); Assert.True(map.Contains("_livesLabel: 5"), map);
         }
     }
 
@@ -171,6 +165,29 @@ public class GoalTests
             Assert.Contains("_typeCountLabel: 35", game.Run("click LevelItemComponent-0\nframes 3\nclick useButton\nseconds 2\nshow"));
             Assert.Equal(0, items.GetItemCount(ItemType.CrossMagicStick) + items.GetItemCount(ItemType.HorizontalMagicStick) + items.GetItemCount(ItemType.FiveMoreSteps));
             Assert.Contains("moves used 0", striped);
+        }
+    }
+
+    [Fact]
+    public void G9_TheScoreBoosterChosenBeforeTheLevelRaisesTheWonScoreByFifteenPercent()
+    {
+        string dir;
+        using (GameSession first = new GameSession(online: false))
+        {
+            first.Run("seconds 10\nclick GuestButton\nseconds 5");
+            dir = first.DataDir;
+        }
+        using (GameSession game = new GameSession(online: false, dataDir: dir))
+        {
+            Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
+            game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-11\nseconds 1");
+            Assert.Contains("itemNameLabel: Score Booster", game.Run("click LevelItemComponent(Clone)\nframes 5\nshow"));
+            game.Run("click useButton\nframes 5\nclick _startButton\nseconds 5");
+            Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.RaiseTenPerDestroyer));
+            string won = game.Run("drag 3 4 Up\nseconds 4\nshow");
+            Assert.Contains("_scoreLabel: 60", won);
+            Assert.Contains("_scoreLabel: 69", won);
+            Assert.Contains("\"highScore\": \"69\"", Record(game, "012"));
         }
     }
 

@@ -4,29 +4,39 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
-/// <summary>M15-M24, M26-M28, M32, E1: rewards, friends, ads, rate, promo, stats, notifications, level upload.</summary>
+/// <summary>
+/// M15-M24, M26-M28, M32, E1: daily and level gifts, friends, leaderboard, share, ads, rate, promotion,
+/// statistics, notifications, level upload, the config editor tool.
+/// </summary>
 public class SocialTests
 {
     private const string Login = "seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1";
     private const string StartLevelOne = "click TkChooseLevel-0\nseconds 1\nclick _startButton\nseconds 5";
 
     [Fact]
-    public void D15()
+    public void DailyRewardIsClaimedOnceFromTheServersCalendar()
     {
         using (GameSession game = new GameSession())
         {
-            Console.WriteLine("#### " + Log(game, "seconds 3\nclick GuestButton\nseconds 5\nshow"));
-            Console.WriteLine("#### " + Log(game, "click _closeButton\nseconds 1\nclick _dailyLoadButton\nseconds 2\nshow"));
-            foreach (DailyGiftComponent d in UnityEngine.Object.FindObjectsOfType<DailyGiftComponent>()) Console.WriteLine(d.name + " " + d._enableSprite.enabled + " " + d.dailyGiftData.login);
-            Console.WriteLine(File.ReadAllText(Path.Combine(game.DataDir, "Resources", SystemInfo.deviceUniqueIdentifier, "PlayerInfo.bytes")));
+            string map = game.Run("seconds 3\nclick GuestButton\nseconds 5\nshow");
+            Assert.Contains("panel DailyLandingPanel", map);
+            Assert.Contains("_dayToCleanLabel: Resets in 7 days", map);
+            // Day 1's gift (item 1 x1) on top of the starter item 1_1.
+            Assert.Contains("\"1_2,2_1,", Saved(game));
+            string again = game.Run("click _closeButton\nseconds 1\nclick _dailyLoadButton\nseconds 2\nshow");
+            Assert.Contains("panel DailyLandingPanel", again);
+            Assert.Contains("\"1_2,2_1,", Saved(game));
+            Assert.Equal(1, Array.Find(Object.FindObjectsOfType<DailyGiftComponent>(), d => d.name == "DailyGiftComponent-0").dailyGiftData.login);
         }
     }
 
     [Fact]
-    public void D16()
+    public void LevelGiftIsHandedOutOnceOnAPassedGiftLevel()
     {
         string dir;
         using (GameSession first = new GameSession())
@@ -34,93 +44,269 @@ public class SocialTests
             dir = first.DataDir;
             first.Run(Login);
         }
-        Console.WriteLine(Server("level", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&openid=&level=1&star=1&score=1500"));
+        // Level 1 passed on another device of the player: the next login merges it in.
+        Server("level", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&level=1&star=1&score=1500");
         using (GameSession game = new GameSession(dataDir: dir))
         {
-            Console.WriteLine("#### " + Log(game, "seconds 3\nclick GuestButton\nseconds 5\nshow"));
-            Console.WriteLine("#### " + Log(game, "click TkChooseLevel-0\nseconds 2\nshow"));
-            Console.WriteLine(File.ReadAllText(Path.Combine(game.DataDir, "Resources", SystemInfo.deviceUniqueIdentifier, "PlayerInfo.bytes")));
+            string gift = game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick TkChooseLevel-0\nseconds 2\nshow");
+            Assert.Contains("panel GiftPanel", gift);
+            Assert.Contains("_highScoreLabel: 1500", gift);
+            // Level 1's package "4_1;8_1": one hammer more, one swap item new.
+            Assert.Matches("\"1_2,2_1,3_1,4_2,5_1,7_1,9_1,12_1,8_1\"", Saved(game));
+            string again = game.Run("click _closeButton\nseconds 1\nclick _closeButton\nseconds 1\nclick TkChooseLevel-0\nseconds 2\nshow");
+            Assert.Contains("panel LevelInfoPanel", again);
+            Assert.DoesNotContain("panel GiftPanel", again);
         }
     }
 
     [Fact]
-    public void D18()
+    public void FriendGiftsAreAcceptedAndRequestsAnswered()
     {
         using (GameSession game = new GameSession())
         {
             game.Run("seconds 3");
-            UnityEngine.Object.FindObjectOfType<ConnectionManager>().connectFacebookSuc = true;
-            Console.WriteLine("#### " + Log(game, Login + "\nclick TkChooseLevel-0\nseconds 2\nshow"));
+            FacebookSession();
+            string me = SystemInfo.deviceUniqueIdentifier;
+            Server("appRequest", "player_id=friend1&m_type=Send&friendsIds=" + me + "&data=Send:Life");
+            Server("appRequest", "player_id=friend1&m_type=Request&friendsIds=" + me + "&data=Request:Life");
+            // One life spent on level 1 (a move made, so leaving keeps it spent), then back on the map.
+            game.Run(Login + "\n" + StartLevelOne);
+            game.Run(FindSwap(game.Run("show")) + "\nseconds 4\nclick _exitButton\nseconds 6");
+            string mail = game.Run("click _mailButton\nseconds 1\nshow");
+            Assert.Contains("_livesLabel: 4", mail);
+            Assert.Contains("msg: Someone sent you a life", mail);
+            Assert.Contains("msg: Someone asks you for a life", mail);
+            string done = game.Run("click MessageComponent_0/yesButton\nseconds 1\nclick MessageComponent_1/yesButton\nseconds 1\nshow");
+            Assert.Contains("_livesLabel: 5", done);
+            Assert.DoesNotContain("msg: Someone", done);
+            Assert.Equal("{\"data\":[]}", Server("checkRequest", "player_id=" + me));
+            Assert.Contains("\"player_id\":\"" + me + "\",\"m_type\":\"Send\",\"data\":\"Send:Life\"", Server("checkRequest", "player_id=friend1"));
         }
     }
 
     [Fact]
-    public void D19()
+    public void LevelLeaderboardShowsTheServersRanking()
     {
         using (GameSession game = new GameSession())
         {
-            Console.WriteLine(Server("login", "uuid=dev-anna&openid=anna&nickname=Anna"));
-            Console.WriteLine(Server("level", "openid=anna&level=3&star=2&score=2500"));
+            game.Run("seconds 3");
+            FacebookSession();
             game.Run(Login);
-            UnityEngine.Object.FindObjectOfType<ConnectionManager>().SentFriendProgressRequest(new Dictionary<string, string> { { "f_openids", "anna" } });
-            Console.WriteLine("#### " + Log(game, "seconds 1\nshow"));
-            foreach (PlayerPosParent p in UnityEngine.Object.FindObjectsOfType<PlayerPosParent>()) Console.WriteLine("pos " + p.levelID + " " + p.infoList.Count);
+            Server("level", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&level=1&star=2&score=1500");
+            string board = game.Run("click TkChooseLevel-0\nseconds 2\nshow");
+            Assert.Contains("_rankLabel: 1\n  _scoreLabel: 1500", board);
         }
     }
 
     [Fact]
-    public void D21()
+    public void FriendsProgressPutsThemOnTheMap()
     {
         using (GameSession game = new GameSession())
         {
-            Console.WriteLine("#### " + Log(game, "seconds 3"));
-            AdCalls ads = new AdCalls();
-            foreach (string slot in new[] { "interstitial", "banner", "offerWallAd", "video", "appWallAd" })
-                typeof(AdvertisementManager).GetField(slot, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AdvertisementManager.GetInstance(), ads);
-            Console.WriteLine("#### " + Log(game, "click GuestButton\nseconds 5\nclick _closeButton\nseconds 3"));
-            Console.WriteLine("calls " + string.Join(",", ads.Calls)); ads.Calls.Clear();
-            Console.WriteLine("#### " + Log(game, StartLevelOne));
-            Console.WriteLine("calls " + string.Join(",", ads.Calls)); ads.Calls.Clear();
-            Console.WriteLine("#### " + Log(game, "click _exitButton\nseconds 6\nshow"));
-            Console.WriteLine("calls " + string.Join(",", ads.Calls)); ads.Calls.Clear();
-            Console.WriteLine("#### " + Log(game, StartLevelOne + "\nclick _exitButton\nseconds 6"));
-            Console.WriteLine("calls " + string.Join(",", ads.Calls)); ads.Calls.Clear();
-            ads.AppWallReady = true;
-            Console.WriteLine("#### " + Log(game, "seconds 2\nshow\nclick moreAppButton\nseconds 1\nclick kyOfferwallButton\nclick _shopButton\nseconds 2\nshow\nclick CoinComponent0\nseconds 1"));
-            Console.WriteLine("calls " + string.Join(",", ads.Calls)); ads.Calls.Clear();
+            Server("login", "uuid=anna-phone&openid=anna&nickname=Anna");
+            Server("level", "openid=anna&level=3&star=2&score=2500");
+            game.Run(Login);
+            // BackGroundControl asks only for the ids a Facebook platform lists; the one here lists none.
+            Object.FindObjectOfType<ConnectionManager>().SentFriendProgressRequest(new Dictionary<string, string> { { "f_openids", "anna,nobody" } });
+            game.Run("seconds 1");
+            PlayerPosParent at4 = Array.Find(Object.FindObjectsOfType<PlayerPosParent>(), p => p.levelID == "4");
+            Assert.NotNull(at4);
+            Assert.Equal("anna", at4.infoList[0].playerID);
+            Assert.Equal("2", at4.infoList[0].starCountLabel.text);
         }
     }
 
     [Fact]
-    public void E1()
+    public void ShareSdkIsOpenedAtStart()
+    {
+        GameSession game = null;
+        string boot = Logged(() => { game = new GameSession(); return game.Run("seconds 1"); });
+        using (game)
+        {
+            Assert.Contains("ShareSDK.setCallbackObjectName(GameManager)", boot);
+            Assert.Contains("ShareSDK.open()", boot);
+        }
+    }
+
+    [Fact]
+    public void InterstitialAndBannerTakeTurnsAtLevelStartAndOnTheMap()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Run("seconds 3");
+            AdCalls ads = AdCalls.Install("interstitial", "banner");
+            game.Run(Login + "\nseconds 2");
+            Assert.Empty(ads.Calls);
+            game.Run(StartLevelOne);
+            Assert.Equal("DestroyBanner,LoadInterstitialAd(False)", string.Join(",", ads.Calls));
+            game.Run("click _exitButton\nseconds 6\n" + StartLevelOne + "\nclick _exitButton\nseconds 6");
+            Assert.Equal("DestroyBanner,LoadInterstitialAd(False),ShowInterstitialAd,CreateBanner,ShowBanner", string.Join(",", ads.Calls));
+        }
+    }
+
+    [Fact]
+    public void RewardVideoIsPreloadedAtStartAndLevelStart()
+    {
+        GameSession game = null;
+        string boot = Logged(() => { game = new GameSession(); return game.Run("seconds 3"); });
+        using (game)
+        {
+            // AdvTapjoy, not connected: it connects first.
+            Assert.Contains("Tapjoy.Connect", boot);
+            string start = Logged(() => game.Run(Login + "\n" + StartLevelOne));
+            Assert.True(start.IndexOf("Tapjoy.Connect", start.IndexOf("LoadVideo When Game Start", StringComparison.Ordinal), StringComparison.Ordinal) > 0);
+        }
+    }
+
+    [Fact]
+    public void OfferWallAndAppWallOpenFromTheirButtons()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Run("seconds 3");
+            AdCalls ads = AdCalls.Install("offerWallAd", "appWallAd");
+            string map = game.Run(Login + "\nshow");
+            Assert.DoesNotContain("moreAppButton", map);
+            Assert.Contains("click: moreAppButton is hidden or disabled", game.Run("click moreAppButton"));
+            ads.AppWallReady = true;
+            game.Run("seconds 2\nclick moreAppButton\nseconds 1");
+            Assert.Contains("CmBillingAndroid.ShowMoreGames", Logged(() => game.Run("click kyOfferwallButton")));
+            game.Run("click _shopButton\nseconds 2\nclick _coinButton\nseconds 1\nclick CoinComponent0\nseconds 1");
+            Assert.Equal("LoadMoreAppsAd(False)", ads.Calls[0]);
+            Assert.Equal("ShowMoreAppsAd,LoadOfferwall(True),ShowOfferwall", string.Join(",", ads.Calls.FindAll(c => !c.StartsWith("LoadMoreAppsAd"))));
+        }
+    }
+
+    [Fact]
+    public void RatePromptIsAskedForOnTheMap()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.Contains("UniRate.LogEvent(True)", Logged(() => game.Run(Login)));
+        }
+    }
+
+    [Fact]
+    public void CrossPromotionLoadsWhenTheGameGoesToTheBackground()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Run(Login);
+            Assert.Contains("Tapjoy.Connect", Logged(() => game.Run("pause\nseconds 1")));
+        }
+    }
+
+    [Fact]
+    public void StatisticsTrackPlaysBoostersAndPurchases()
+    {
+        using (GameSession game = new GameSession())
+        {
+            string log = Logged(() => game.Run(Login + "\nclick _shopButton\nseconds 2\nclick ItemComponent3\nseconds 2"));
+            Assert.Contains("Tapjoy.TrackEvent Booster Category | Booster Purchased By Coins | Hammer |  | 0", log);
+            CmBillingAndroid.AnswerPaidForTest = true;
+            try
+            {
+                log = Logged(() => game.Run("click _closeButton\nseconds 1\nclick _coinButton\nseconds 1\nclick CoinComponent1\nseconds 2"));
+            }
+            finally
+            {
+                CmBillingAndroid.AnswerPaidForTest = false;
+            }
+            Assert.Contains("Tapjoy.TrackPurchase Product.Coins60 | CNY | 6", log);
+            log = Logged(() => game.Run("click _closeButton\nseconds 1\nclick _closeButton\nseconds 1\nclick TkChooseLevel-0\nseconds 1\nclick LevelItemComponent(Clone)\nseconds 1\nclick useButton\nclick _startButton\nseconds 6"));
+            Assert.Contains("Tapjoy.TrackEvent Game Level | Level Played | 1", log);
+            Assert.Contains("Tapjoy.TrackEvent Booster Category | Booster Consumed | RaiseTenPerDestroyer |  | 0", log);
+        }
+    }
+
+    [Fact]
+    public void LivesFullNotificationIsScheduledOnPauseAndCancelledOnResume()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Run(Login);
+            // Lives full: nothing to announce.
+            Assert.DoesNotContain("StartAlarm", Logged(() => game.Run("pause\nseconds 1\nresume\nseconds 1")));
+            game.Run(StartLevelOne);
+            string paused = Logged(() => game.Run("pause\nseconds 1"));
+            Assert.Matches(@"NotificationPlugin\.StartAlarm\(\d+, Your lives are full!, Your lives are full!, Come back and play!, 14\d\d, True, True\)", paused);
+            Assert.True(PlayerPrefs.HasKey("NotificationIds"));
+            Assert.Contains("NotificationPlugin.CancelAllNotification()", Logged(() => game.Run("resume\nseconds 1")));
+            Assert.False(PlayerPrefs.HasKey("NotificationIds"));
+        }
+    }
+
+    [Fact]
+    public void WinningALevelUploadsItsResultAndTools()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Run(Login + "\n" + StartLevelOne);
+            string show = game.Run("show");
+            for (int move = 0; move < 20 && !show.Contains("panel WinTipsPanel"); move++)
+            {
+                show = game.Run(FindSwap(show) + "\nseconds 4\nshow");
+            }
+            Assert.Contains("panel WinTipsPanel", show);
+            game.Run("seconds 2");
+            string record = Server("login", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&openid=&nickname=me");
+            Assert.Matches("\"levels\":\\[\\{\"level\":1,\"star\":[1-3],\"score\":[1-9]", record);
+            Assert.Contains("\"tools\":\"" + Regex.Match(Saved(game), "\"Item\": \\{[^}]*\"value\": \"([^\"]*)\"").Groups[1].Value + "\"", record);
+        }
+    }
+
+    [Fact]
+    public void EditorToolEncryptsThePlainConfigsIntoTheShippedFiles()
     {
         using (GameSession game = new GameSession())
         {
             string config = Path.Combine(Application.dataPath, "Resources", "Config");
             Directory.CreateDirectory(config);
+            DecryptConfigTool tool = new GameObject("DecryptConfigTool").AddComponent<DecryptConfigTool>();
+            // Outside the editor the tool writes nothing.
+            tool.SaveAll();
+            Assert.Empty(Directory.GetFiles(config));
             Environment.SetEnvironmentVariable("GAME_PLATFORM", "WindowsEditor");
             try
             {
-                new GameObject("Tool").AddComponent<DecryptConfigTool>().SaveAll();
+                tool.SaveAll();
             }
-            catch (Exception e) { Console.WriteLine(e); }
             finally
             {
                 Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
             }
-            foreach (string f in Directory.GetFiles(config)) Console.WriteLine(f + " " + new FileInfo(f).Length);
+            Assert.Equal(9, Directory.GetFiles(config).Length);
+            foreach (string name in new[] { "ItemConfig", "STProduct_AndGameConfig" })
+            {
+                Assert.Equal(File.ReadAllText(Path.Combine(EngineDriver.ResourcesRoot, "Config", name + ".txt")), File.ReadAllText(Path.Combine(config, name + ".txt")));
+            }
         }
     }
 
-    /// <summary>Runs host commands and returns what they printed together with the game's log lines.</summary>
-    private static string Log(GameSession game, string commands)
+    /// <summary>
+    /// The state a Facebook login leaves: FacebookSocialPlatform is empty in the code, so no login
+    /// through it ever completes.
+    /// </summary>
+    private static void FacebookSession()
+    {
+        Object.FindObjectOfType<ConnectionManager>().connectFacebookSuc = true;
+    }
+
+    /// <summary>The saved PlayerInfo file of the guest account (the device id).</summary>
+    private static string Saved(GameSession game)
+    {
+        return File.ReadAllText(Path.Combine(game.DataDir, "Resources", SystemInfo.deviceUniqueIdentifier, "PlayerInfo.bytes"));
+    }
+
+    /// <summary>What the run returns, after the game's log lines written meanwhile.</summary>
+    private static string Logged(Func<string> run)
     {
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
         Console.SetOut(log);
         try
         {
-            string shown = game.Run(commands);
+            string shown = run();
             return log + shown;
         }
         finally
@@ -129,12 +315,75 @@ public class SocialTests
         }
     }
 
-    /// <summary>An ad adapter that notes the calls the game makes on it (the shipped adapters are empty).</summary>
+    /// <summary>A GET to the game-server stand-in through http_proxy, as another player's device sends it.</summary>
+    private static string Server(string endpoint, string query)
+    {
+        HttpClientHandler proxy = new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")), UseProxy = true };
+        using (HttpClient http = new HttpClient(proxy))
+        {
+            return http.GetStringAsync("http://game-api.example/game/htdocs/index.php/api/" + endpoint + "?" + query).Result;
+        }
+    }
+
+    /// <summary>A "drag X Y Dir" lining up three equal tiles on the board that show printed.</summary>
+    private static string FindSwap(string show)
+    {
+        List<string[]> b = new List<string[]>();
+        string[] lines = show.Split('\n');
+        for (int i = Array.FindIndex(lines, l => l.StartsWith("board ")) + 1; i > 0 && i < lines.Length && Regex.IsMatch(lines[i], @"^\s+\d+ "); i++)
+        {
+            b.Add(lines[i].Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1..]);
+        }
+        for (int y = b.Count - 1; y >= 0; y--)
+        {
+            for (int x = 0; x < b[y].Length; x++)
+            {
+                if (x + 1 < b[y].Length && Swaps(b, x, y, x + 1, y)) return "drag " + x + " " + y + " Right";
+                if (y + 1 < b.Count && Swaps(b, x, y, x, y + 1)) return "drag " + x + " " + y + " Down";
+            }
+        }
+        return "seconds 1";
+    }
+
+    private static bool Swaps(List<string[]> b, int x1, int y1, int x2, int y2)
+    {
+        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
+        bool line = Line(b, x1, y1) || Line(b, x2, y2);
+        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
+        return line;
+    }
+
+    private static bool Line(List<string[]> b, int x, int y)
+    {
+        Func<int, int, bool> same = (cx, cy) => cy >= 0 && cy < b.Count && cx >= 0 && cx < b[cy].Length && b[cy][cx] == b[y][x];
+        int h = 1, v = 1;
+        for (int i = 1; same(x - i, y); i++) h++;
+        for (int i = 1; same(x + i, y); i++) h++;
+        for (int i = 1; same(x, y - i); i++) v++;
+        for (int i = 1; same(x, y + i); i++) v++;
+        return h >= 3 || v >= 3;
+    }
+
+    /// <summary>An ad adapter noting the calls the game makes on it, put in AdvertisementManager's slots (the shipped adapters are empty).</summary>
     private class AdCalls : AdvAdMob
     {
         public readonly List<string> Calls = new List<string>();
         public bool AppWallReady;
-        public AdCalls() : base(null, 0) { }
+
+        private AdCalls() : base(null, 0)
+        {
+        }
+
+        public static AdCalls Install(params string[] slots)
+        {
+            AdCalls ads = new AdCalls();
+            foreach (string slot in slots)
+            {
+                typeof(AdvertisementManager).GetField(slot, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AdvertisementManager.GetInstance(), ads);
+            }
+            return ads;
+        }
+
         public override void CreateBanner() { Calls.Add("CreateBanner"); }
         public override void ShowBanner() { Calls.Add("ShowBanner"); }
         public override void DestroyBanner() { Calls.Add("DestroyBanner"); }
@@ -145,82 +394,5 @@ public class SocialTests
         public override bool IsAppWallAvailabe() { return AppWallReady; }
         public override void LoadOfferwall(bool show) { Calls.Add("LoadOfferwall(" + show + ")"); }
         public override void ShowOfferwall() { Calls.Add("ShowOfferwall"); }
-        public override void LoadVideo() { Calls.Add("LoadVideo"); }
-    }
-
-    /// <summary>A GET to the game-server stand-in (through http_proxy), as another player's device would send it.</summary>
-    private static string Server(string endpoint, string query)
-    {
-        HttpClientHandler proxy = new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")), UseProxy = true };
-        using (HttpClient http = new HttpClient(proxy))
-        {
-            return http.GetStringAsync("http://game-server.example/game2/htdocs/index.php/api/" + endpoint + "?" + query).Result;
-        }
-    }
-
-    /// <summary>Guest login, daily reward closed, level 1 started and played with matching swaps until it ends; returns the last show.</summary>
-    private static string PlayLevelOne(GameSession game)
-    {
-        game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\nclick TkChooseLevel-0\nseconds 1\nclick _startButton\nseconds 5");
-        string show = game.Run("show");
-        for (int move = 0; move < 25 && show.Contains("board ") && !show.Contains("WinTipsPanel") && !show.Contains("LoseTipsPanel"); move++)
-        {
-            string drag = FindSwap(show);
-            Console.WriteLine(drag);
-            show = game.Run(drag + "\nseconds 4\nshow");
-        }
-        return show;
-    }
-
-    /// <summary>A "drag X Y Dir" that lines up three equal tiles on the board show printed.</summary>
-    private static string FindSwap(string show)
-    {
-        List<string[]> rows = new List<string[]>();
-        bool inBoard = false;
-        foreach (string line in show.Split('\n'))
-        {
-            string[] cells = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (line.StartsWith("board "))
-            {
-                inBoard = true;
-            }
-            else if (inBoard && cells.Length > 1 && int.TryParse(cells[0], out _))
-            {
-                rows.Add(cells[1..]);
-            }
-            else
-            {
-                inBoard = false;
-            }
-        }
-        for (int y = 0; y < rows.Count; y++)
-        {
-            for (int x = 0; x < rows[y].Length; x++)
-            {
-                if (x + 1 < rows[y].Length && Swapped(rows, x, y, x + 1, y)) return "drag " + x + " " + y + " Right";
-                if (y + 1 < rows.Count && Swapped(rows, x, y, x, y + 1)) return "drag " + x + " " + y + " Down";
-            }
-        }
-        return "drag 0 0 Right";
-    }
-
-    private static bool Swapped(List<string[]> b, int x1, int y1, int x2, int y2)
-    {
-        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
-        bool line = Line(b, x1, y1) || Line(b, x2, y2);
-        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
-        return line;
-    }
-
-    private static bool Line(List<string[]> b, int x, int y)
-    {
-        string n = b[y][x];
-        Func<int, int, bool> same = (cx, cy) => cy >= 0 && cy < b.Count && cx >= 0 && cx < b[cy].Length && b[cy][cx] == n;
-        int h = 1, v = 1;
-        for (int i = 1; same(x - i, y); i++) h++;
-        for (int i = 1; same(x + i, y); i++) h++;
-        for (int i = 1; same(x, y - i); i++) v++;
-        for (int i = 1; same(x, y + i); i++) v++;
-        return h >= 3 || v >= 3;
     }
 }

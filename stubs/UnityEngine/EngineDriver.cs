@@ -266,7 +266,8 @@ namespace UnityEngine
         }
 
         /// <summary>Non-additive: destroys roots not kept by DontDestroyOnLoad, runs the routine, sends
-        /// OnLevelWasLoaded. loadedLevelName follows every load, additive ones too.</summary>
+        /// OnLevelWasLoaded, then resumes the coroutines waiting for this load. loadedLevelName follows every
+        /// load, additive ones too.</summary>
         private static void DoLoad(string name, AsyncOperation op)
         {
             Action build;
@@ -283,9 +284,10 @@ namespace UnityEngine
             Application._loadedLevel = index;
             RunBuild(build);
             op._done = true;
-            if (op._additive) return;
-            foreach (Component c in _components.ToArray())
-                if (c is MonoBehaviour && c._awoken && !c._destroyed) SendWith(c, "OnLevelWasLoaded", index);
+            if (!op._additive)
+                foreach (Component c in _components.ToArray())
+                    if (c is MonoBehaviour && c._awoken && !c._destroyed) SendWith(c, "OnLevelWasLoaded", index);
+            Coroutines.ResumeLoadWaiters(op);
         }
 
         /// <summary>Runs a scene routine: Awake waits until it returns; serialized engine-type fields still null

@@ -78,6 +78,16 @@ namespace UnityEngine
                 if (!w._done && w._wait == (object)ended && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
         }
 
+        /// <summary>
+        /// A coroutine waiting for a scene load goes on as soon as the scene is in, before its objects
+        /// start (the level's end-of-level conversion listens to what the load-complete handlers build).
+        /// </summary>
+        internal static void ResumeLoadWaiters(AsyncOperation op)
+        {
+            foreach (Coroutine w in _all.ToArray())
+                if (!w._done && w._wait == (object)op && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
+        }
+
         /// <summary>Runs the coroutine until its next yield that has to wait.</summary>
         private static void Advance(Coroutine c)
         {
