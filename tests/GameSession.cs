@@ -41,6 +41,16 @@ public sealed class GameSession : IDisposable
 
     public void Dispose()
     {
+        // Requests still in flight end in this session, with those their answers send: left over, they would be
+        // answered into the next session and upset its count of requests in flight.
+        FieldInfo inFlight = typeof(BestHTTP.HTTPManager).GetField("_inFlight", BindingFlags.Static | BindingFlags.NonPublic);
+        int rounds = 0;
+        do
+        {
+            BestHTTP.HTTPManager.WaitForRequests(10000);
+            BestHTTP.HTTPManager.OnUpdate();
+        }
+        while ((int)inFlight.GetValue(null) > 0 && ++rounds < 10);
         EngineDriver.Reset();
     }
 
