@@ -241,7 +241,7 @@ public class SocialTests
     {
         using (GameSession game = new GameSession())
         {
-            Console.WriteLine("M32START " + game.Run(Login + "\n" + StartLevelOne));
+            game.Run(Login + "\n" + StartLevelOne);
             string show = game.Run("show");
             for (int move = 0; move < 20 && !show.Contains("panel WinTipsPanel"); move++)
             {
