@@ -239,18 +239,20 @@ public class SocialTests
     [Fact]
     public void WinningALevelUploadsItsResultAndTools()
     {
-        using (GameSession game = new GameSession())
+        string dir;
+        using (GameSession first = new GameSession())
         {
-            game.Run(Login + "\n" + StartLevelOne);
-            string show = game.Run("show");
-            for (int move = 0; move < 20 && !show.Contains("panel WinTipsPanel"); move++)
-            {
-                show = game.Run(FindSwap(show) + "\nseconds 4\nshow");
-            }
-            Assert.Contains("panel WinTipsPanel", show);
-            game.Run("seconds 2");
+            dir = first.DataDir;
+            first.Run(Login);
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            // Every level open (the game's own switch); level 8 is won by one match that drops its item to the ground.
+            Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
+            game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick TkChooseLevel-7\nseconds 1\nclick _startButton\nseconds 5");
+            Assert.Contains("panel WinTipsPanel", game.Run("drag 2 5 Left\nseconds 12\nshow"));
             string record = Server("login", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&openid=&nickname=me");
-            Assert.Matches("\"levels\":\\[\\{\"level\":1,\"star\":[1-3],\"score\":[1-9]", record);
+            Assert.Matches("\"levels\":\\[\\{\"level\":8,\"star\":[1-3],\"score\":[1-9]", record);
             Assert.Contains("\"tools\":\"" + Regex.Match(Saved(game), "\"Item\": \\{[^}]*\"value\": \"([^\"]*)\"").Groups[1].Value + "\"", record);
         }
     }
