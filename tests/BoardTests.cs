@@ -233,4 +233,36 @@ public class BoardTests
             Assert.False(HasLine(Board(after)));
         }
     }
+
+    [Fact]
+    public void EveryMoveRefillsTheBoardAndLetsItGoIdle()
+    {
+        using (GameSession game = Open(1))
+        {
+            // First three Water down column 3 (its spawner makes three tiles in one frame: the ceiling rows hold them),
+            // then the Sun that falls to (3, 7) lines up with those beside it: a cascade.
+            Tile[,] t = Paint(3, 5, 3, 6, 4, 7);
+            t[2, 7].tileElementType = t[3, 7].tileElementType = t[3, 4].tileElementType = TileElementEnum.TileSun;
+            Func<bool> idle = () => !Manager.moveLock && Manager.CheckIfTilesStill() && Manager.currentContainers.All(
+                c => c.containerType != TileContainerTypeEnum.Normal || c.containerState == TileContainerStateEnum.Filled);
+            string move = "4 7 Left";
+            for (int i = 1; i <= 5; i++)
+            {
+                game.Run("drag " + move);
+                int calm = 0;
+                for (int frame = 0; frame < 240 && calm < 30; frame++)
+                {
+                    game.Host.Run(1);
+                    calm = frame > 10 && idle() ? calm + 1 : 0;
+                }
+                string show = game.Run("show");
+                Assert.True(calm == 30, "not idle within 8 s after move " + i + " (" + move + ")\n" + show);
+                Assert.Contains("moves used " + i + ",", show);
+                Assert.DoesNotContain(".", Board(show).SelectMany(r => r));
+                // Every active tile stands in a cell: none was spawned off the board (at the origin).
+                Assert.Equal(64, Manager.activeTiles.Count);
+                move = Swaps(Board(show), true)[0];
+            }
+        }
+    }
 }
