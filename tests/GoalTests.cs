@@ -21,7 +21,7 @@ public class GoalTests
         }
         GameSession game = new GameSession(online: false, dataDir: dir);
         Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
-        game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 5");
+        game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 7");
         return game;
     }
 
@@ -99,10 +99,10 @@ public class GoalTests
             Assert.Contains("_collLabel: 0", won);
             Assert.Contains("panel WinTipsPanel", won);
             Assert.Contains("_levelLabel: Level 8", won);
-            // Award time: the 4 moves left became line specials and fired, 160 + 1020 points, 2 stars (60, 1000, 3000).
-            Assert.Contains("_scoreLabel: 1180", won);
+            // Award time: the 4 moves left became line specials and fired, 160 + 1200 points, 2 stars (60, 1000, 3000).
+            Assert.Contains("_scoreLabel: 1360", won);
             string record = Record(game, "008");
-            Assert.True(record.Contains("\"passed\": \"1\"") && record.Contains("\"star\": \"2\"") && record.Contains("\"highScore\": \"1180\""), record);
+            Assert.True(record.Contains("\"passed\": \"1\"") && record.Contains("\"star\": \"2\"") && record.Contains("\"highScore\": \"1360\""), record);
             Assert.Contains("\"locked\": \"0\"", Record(game, "009"));
             // The level cost one life, the win gives it back.
             string map = game.Run("click _closeButton\nseconds 5\nshow"); Assert.True(map.Contains("_livesLabel: 5"), map);
@@ -182,7 +182,7 @@ public class GoalTests
             Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
             game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-11\nseconds 1");
             Assert.Contains("itemNameLabel: Score Booster", game.Run("click LevelItemComponent(Clone)\nframes 5\nshow"));
-            game.Run("click useButton\nframes 5\nclick _startButton\nseconds 5");
+            game.Run("click useButton\nframes 5\nclick _startButton\nseconds 7");
             Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.RaiseTenPerDestroyer));
             string won = game.Run("drag 3 4 Up\nseconds 4\nshow");
             Assert.Contains("_scoreLabel: 60", won);

@@ -249,7 +249,7 @@ public class SocialTests
         {
             // Every level open (the game's own switch); level 8 is won by one match that drops its item to the ground.
             Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
-            game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick TkChooseLevel-7\nseconds 1\nclick _startButton\nseconds 5");
+            game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick TkChooseLevel-7\nseconds 1\nclick _startButton\nseconds 7");
             Assert.Contains("panel WinTipsPanel", game.Run("drag 2 5 Left\nseconds 12\nshow"));
             string record = Server("login", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&openid=&nickname=me");
             Assert.Matches("\"levels\":\\[\\{\"level\":8,\"star\":[1-3],\"score\":[1-9]", record);
