@@ -224,6 +224,7 @@ public class HostGame
         {
             sb.Append("map guide: " + GuideMapManager.Instance.text.text + "\n");
         }
+        sb.Append(GuideManager.Instance() != null && GuideManager.Instance().camera.activeSelf && GuideManager.Instance().currentStep > 0 ? "guide step " + GuideManager.Instance().currentStep + "\n" : "");
         List<string> items = new List<string>();
         foreach (tk2dUIItem item in Object.FindObjectsOfType<tk2dUIItem>())
         {
@@ -395,9 +396,11 @@ public class HostGame
     /// </summary>
     private static GameObject Find(string path, bool clickable)
     {
-        string[] names = path.Split('/');
+        // "name#N": the N-th such object (from 0, oldest first), for rows of same-named copies.
+        int nth = path.Contains("#") ? int.Parse(path.Substring(path.IndexOf('#') + 1)) : -1;
+        string[] names = (nth < 0 ? path : path.Substring(0, path.IndexOf('#'))).Split('/');
         List<GameObject> all = EngineDriver.AllObjects();
-        for (int i = all.Count - 1; i >= 0; i--)
+        for (int i = nth < 0 ? all.Count - 1 : 0; nth < 0 ? i >= 0 : i < all.Count; i += nth < 0 ? -1 : 1)
         {
             GameObject go = all[i];
             if (!go.activeInHierarchy || (clickable && !TakesClick(go)))
@@ -411,7 +414,7 @@ public class HostGame
                 t = t.parent;
                 n--;
             }
-            if (n < 0)
+            if (n < 0 && nth-- <= 0)
             {
                 return go;
             }

@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// Asks before buying one item with coins. Yes hands the opener's window info to ItemSystem.BuyItem,
 /// which charges, grants and returns to the opener; an opener that names no item (shop type None)
-/// is short of lives, so the lives item is bought. Purchases with money (ItemByCash, ItemSuitByCash)
-/// are not made here. Close only hides.
+/// is short of lives, so the lives item is bought. An item by money (ItemByCash, from the level's
+/// item bar; ItemSuitByCash, the failure panel's continue) goes to the store with the opener's
+/// purchase entry and is added when paid; the continue item is then used at once. Close only hides.
 /// </summary>
 public class SureBuyPanel : GameBasePanel
 {
@@ -33,6 +34,23 @@ public class SureBuyPanel : GameBasePanel
         if (_yesButton.gameObject == go && _windowInfo.shopTypeEnum == ShopTypeEnum.Item)
         {
             GameManager.Instance().ItemSystem.BuyItem(_windowInfo);
+        }
+        else if (_yesButton.gameObject == go)
+        {
+            WindowInfo info = _windowInfo;
+            StoreManager.GetInstance().PurchaseItem(info.purchaseProperty.id, result =>
+            {
+                if (result.result != PurchaseResultEnum.PURCHASED)
+                {
+                    return;
+                }
+                GameManager.Instance().ItemSystem.AddItemForConsumption(info.itemType);
+                if (info.shopTypeEnum == ShopTypeEnum.ItemSuitByCash)
+                {
+                    PanelController.HidePanel(UIPanelEnum.FailureReasonPanel);
+                    GameManager.Instance().ItemSystem.UseItem(info.itemType, new ItemStateDate { useInGame = true });
+                }
+            });
         }
     }
 

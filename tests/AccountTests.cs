@@ -153,6 +153,34 @@ public class AccountTests
     }
 
     [Fact]
+    public void TheLevelNineGuideAllowsOnlyItsStepsAndShowsOnce()
+    {
+        string dir;
+        using (GameSession game = new GameSession())
+        {
+            dir = game.DataDir;
+            game.Run(Login);
+        }
+        using (GameSession game = new GameSession(dataDir: dir))
+        {
+            Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
+            // Step 1 allows only the swap 4,2 with 3,2: the match 1,2 Up (three Sun) is masked.
+            string masked = game.Run(Login + "\nclick TkChooseLevel-8\nseconds 2\nclick _startButton\nseconds 7\ndrag 1 2 Up\nseconds 2\nshow");
+            Assert.Contains("guide step 1", masked);
+            Assert.Contains("moves used 0", masked);
+            Assert.Contains("guide step 3", game.Run("drag 4 2 Left\nseconds 4\ntap 0 0\nseconds 1\nshow"));
+            string wand = game.Run("click LevelItemComponent-0\nclick LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 2 4\nframes 3\nclick _horizatolButton\nseconds 4\nshow");
+            Assert.Contains("LevelItemComponent-0 is hidden or disabled", wand);
+            Assert.Contains("FlowerHorizontalSpecial", wand);
+            Assert.DoesNotContain("guide step", wand);
+            Assert.Equal("1", PlayerPrefs.GetString("Lv_009Guide"));
+            string again = game.Run("click _replayButton\nseconds 5\nclick _startButton\nseconds 7\ndrag 1 2 Up\nseconds 3\nshow");
+            Assert.DoesNotContain("guide step", again);
+            Assert.Contains("moves used 1", again);
+        }
+    }
+
+    [Fact]
     public void ProgressMadeOfflineComesBackAndItsQueuedRequestsReachTheServer()
     {
         string dir;

@@ -19,12 +19,12 @@ public class BattleTests
         get { return Object.FindObjectOfType<TileGameManager>(); }
     }
 
-    /// <summary>A guest on the map with every level open, then Play on level n.</summary>
-    private static GameSession Open(int n)
+    /// <summary>A guest on the map with every level open (first the map commands given), then Play on level n.</summary>
+    private static GameSession Open(int n, string onMap = "")
     {
         GameSession game = new GameSession();
         Manager.openAllLevels = true;
-        game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\nclick TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 8");
+        game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\n" + onMap + "click TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 8");
         return game;
     }
 
@@ -174,6 +174,47 @@ public class BattleTests
             show = game.Run("click _giveUpButton\nseconds 2\nshow");
             Assert.Contains("panel LoseTipsPanel", show);
             Assert.Contains("states: princess LoseState, enemy VictoryState", show);
+        }
+    }
+
+    [Fact]
+    public void AnOwnedReviveBringsThePrincessBackWithThirtyBloodAndFiveMoves()
+    {
+        // The revive bought in the shop for 40 coins.
+        using (GameSession game = Open(11, "click _shopButton\nseconds 2\nclick ItemComponent10\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
+        {
+            ResetCounts();
+            string show = Settle(game, 0, 84, "seconds 4\nshow");
+            Assert.Contains("panel SureUsePanel", show);
+            show = game.Run("click _yesButton\nseconds 2\nshow");
+            Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.ResurrectionInGame));
+            Assert.Contains("princess blood 30/100", show);
+            Assert.Contains("_typeCountLabel: 35", show);
+            Assert.DoesNotContain("TipsPanel", show);
+        }
+    }
+
+    [Fact]
+    public void WithoutAReviveContinueBuysOneByMoneyWhichIsUsedAtOnceWhenPaid()
+    {
+        using (GameSession game = Open(11))
+        {
+            ResetCounts();
+            Settle(game, 0, 84, "seconds 4\nclick _continueButton\nseconds 1\nclick _yesButton\nseconds 1");
+            Assert.Contains("panel FailureReasonPanel", game.Run("show"));
+            try
+            {
+                CmBillingAndroid.AnswerPaidForTest = true;
+                game.Run("click _continueButton\nseconds 1\nclick _yesButton\nseconds 2");
+            }
+            finally
+            {
+                CmBillingAndroid.AnswerPaidForTest = false;
+            }
+            string show = game.Run("show");
+            Assert.Contains("princess blood 30/100", show);
+            Assert.DoesNotContain("FailureReasonPanel", show);
+            Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.ResurrectionInGame));
         }
     }
 }

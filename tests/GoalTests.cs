@@ -6,12 +6,15 @@ using Xunit;
 
 /// <summary>
 /// G6-G9: blockers, special tiles, the end of a level and in-game items, played on the layouts of
-/// levels 5, 8, 10, 12 and 13 (host/Levels); then the goal and star rules.
+/// levels 5, 6, 8, 10, 12 and 13 (host/Levels); then the goal and star rules.
 /// </summary>
 public class GoalTests
 {
-    /// <summary>A guest profile made by a first start, then a second start with every level open (the game's own switch), at level n.</summary>
-    private static GameSession OpenLevel(int n)
+    /// <summary>
+    /// A guest profile made by a first start, then a second start with every level open (the game's own switch), at level n;
+    /// the commands given run on the map and on the level's panel before Play.
+    /// </summary>
+    private static GameSession OpenLevel(int n, string onMap = "", string onPanel = "")
     {
         string dir;
         using (GameSession first = new GameSession(online: false))
@@ -21,7 +24,7 @@ public class GoalTests
         }
         GameSession game = new GameSession(online: false, dataDir: dir);
         Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
-        game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 7");
+        game.Run("seconds 10\nclick GuestButton\nseconds 5\n" + onMap + "click TkChooseLevel-" + (n - 1) + "\nseconds 1\n" + onPanel + "click _startButton\nseconds 7");
         return game;
     }
 
@@ -148,16 +151,28 @@ public class GoalTests
     [Fact]
     public void G9_InGameItemsEachTakeOneFromTheBackpack()
     {
-        using (GameSession game = OpenLevel(10))
+        // The guest owns no swap: one bought in the shop (ItemComponent7) for coins.
+        using (GameSession game = OpenLevel(10, "click _shopButton\nseconds 2\nclick ItemComponent7\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
         {
             ItemSystem items = GameManager.Instance().ItemSystem;
             // Hammer on the colour star: one of its two hits.
             string hammered = game.Run("click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 1 4\nseconds 3\nshow");
             Assert.Equal("StartTree:1", Row(hammered, 4)[1]);
             Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
-            // None left: the buy panel instead.
+            // None left: the buy panel instead, by money: unpaid nothing, paid (the test's answer) one hammer.
             Assert.Contains("panel SureBuyPanel", game.Run("click LevelItemComponent-1\nframes 3\nshow"));
-            game.Run("click _closeButton\nframes 10");
+            game.Run("click _yesButton\nframes 10");
+            Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
+            try
+            {
+                CmBillingAndroid.AnswerPaidForTest = true;
+                game.Run("click LevelItemComponent-1\nframes 3\nclick _yesButton\nframes 10");
+            }
+            finally
+            {
+                CmBillingAndroid.AnswerPaidForTest = false;
+            }
+            Assert.Equal(1, items.GetItemCount(ItemType.Hammer));
             string crossed = game.Run("click LevelItemComponent-3\nframes 3\nclick useButton\nframes 10\ntap 4 1\nseconds 3\nshow");
             Assert.Equal("FlowerTSpecial", Row(crossed, 1)[4]);
             string striped = game.Run("click LevelItemComponent-2\nframes 3\nclick useButton\nframes 10\ntap 4 0\nframes 3\nclick _horizatolButton\nseconds 3\nshow");
@@ -165,6 +180,25 @@ public class GoalTests
             Assert.Contains("_typeCountLabel: 35", game.Run("click LevelItemComponent-0\nframes 3\nclick useButton\nseconds 2\nshow"));
             Assert.Equal(0, items.GetItemCount(ItemType.CrossMagicStick) + items.GetItemCount(ItemType.HorizontalMagicStick) + items.GetItemCount(ItemType.FiveMoreSteps));
             Assert.Contains("moves used 0", striped);
+            // The swap: two taps swap the tiles at once, no line needed, no move counted.
+            string swapped = game.Run("click LevelItemComponent-4\nframes 3\nclick useButton\nframes 10\ntap 3 0\nframes 5\ntap 3 1\nseconds 3\nshow");
+            Assert.Equal(new[] { "Fire", "Sun" }, new[] { Row(swapped, 0)[3], Row(swapped, 1)[3] });
+            Assert.Contains("moves used 0", swapped);
+            Assert.Equal(0, items.GetItemCount(ItemType.SwappingItem));
+        }
+    }
+
+    [Fact]
+    public void G9_TheConvertersChosenBeforeTheLevelPutSpecialsOnTheBoard()
+    {
+        // The guest starts with one of each; the random destroyer is offered from level 13 on, the rainbow potion from level 9.
+        using (GameSession game = OpenLevel(13, "", "click LevelItemComponent(Clone)#0\nframes 5\nclick useButton\nframes 5\nclick LevelItemComponent(Clone)#1\nframes 5\nclick useButton\nframes 5\n"))
+        {
+            string[] cells = Enumerable.Range(0, 6).SelectMany(y => Row(game.Run("show"), y)).ToArray();
+            Assert.Single(cells, c => c == "RainbowPotion");
+            Assert.Contains(cells, c => c.EndsWith("Special"));
+            ItemSystem items = GameManager.Instance().ItemSystem;
+            Assert.Equal(new[] { 0, 0 }, new[] { items.GetItemCount(ItemType.RandomDestroyer), items.GetItemCount(ItemType.EnergyBallFiveDestroyer) });
         }
     }
 
@@ -188,6 +222,50 @@ public class GoalTests
             Assert.Contains("_scoreLabel: 60", won);
             Assert.Contains("_scoreLabel: 69", won);
             Assert.Contains("\"highScore\": \"69\"", Record(game, "012"));
+        }
+    }
+
+    [Fact]
+    public void G6_TheSpiderSwapsOnlyIntoAMatchAndItsWebCountsWhenSmashed()
+    {
+        using (GameSession game = OpenLevel(6))
+        {
+            List<ItemCollectModel> collected = new List<ItemCollectModel>();
+            Object.FindObjectOfType<TileGameManager>().OnCollectionChangeEvent += list => collected = list;
+            // Off the board there is nothing to swap with; the Mashroom on the right makes no line, so it slides back.
+            string swapping = game.Run("drag 0 2 Left\nseconds 2\ndrag 0 2 Right\nframes 4\nshow");
+            Assert.Equal(new[] { "Mashroom", "SpiderWeb" }, Row(swapping, 2).Take(2));
+            string back = game.Run("seconds 2\nshow");
+            Assert.Equal(new[] { "SpiderWeb", "Mashroom" }, Row(back, 2).Take(2));
+            Assert.Contains("moves used 0", back);
+            // The Mashroom above lines up three in row 2: the spider keeps its new cell.
+            string swapped = game.Run("drag 0 2 Up\nseconds 4\nshow");
+            Assert.Contains("moves used 1", swapped);
+            Assert.Equal("SpiderWeb", Row(swapped, 1)[0]);
+            Assert.NotEqual("SpiderWeb", Row(swapped, 2)[0]);
+            // The hammer destroys the web: 60 + 20 points, one SpiderWeb collected.
+            string smashed = game.Run("click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 0 1\nseconds 3\nshow");
+            Assert.DoesNotContain("SpiderWeb", smashed);
+            Assert.Contains("score 80", smashed);
+            Assert.Equal(1, collected.Single(i => i.itemType == ItemTypeEnum.SpiderWeb).itemCount);
+        }
+    }
+
+    [Fact]
+    public void G7_TheSpawnerDropsTheListedItemOnceAndTheGroundCollectsIt()
+    {
+        using (GameSession game = OpenLevel(6))
+        {
+            List<ItemCollectModel> collected = new List<ItemCollectModel>();
+            Object.FindObjectOfType<TileGameManager>().OnCollectionChangeEvent += list => collected = list;
+            // Three Fire cleared in column 5: its spawner's first tile after the move is the listed frying pan.
+            Assert.Equal("FryingPan", Row(game.Run("drag 4 2 Right\nframes 12\nshow"), 0)[5]);
+            string landed = game.Run("seconds 4\nshow");
+            Assert.DoesNotContain("FryingPan", landed);
+            Assert.Contains("score 160", landed);
+            Assert.Equal(1, collected.Single(i => i.itemType == ItemTypeEnum.FryingPan).itemCount);
+            // The list held one pan: the next refill drops none.
+            Assert.DoesNotContain("FryingPan", game.Run("drag 0 2 Up\nseconds 4\nshow"));
         }
     }
 
