@@ -241,14 +241,40 @@ public class AccountTests
         }
     }
 
+    /// <summary>The Facebook app's answer to the session check: still logged in (the game's platform has no SDK that would answer).</summary>
+    private class LoggedInFacebook : FacebookSocialPlatform
+    {
+        public override void SSOLoginStatusCheck(Action<bool> callback)
+        {
+            callback(true);
+        }
+    }
+
+    [Fact]
+    public void SwitchPlatformLogsOutOfTheFacebookSessionBackToTheLoginList()
+    {
+        string dir;
+        using (GameSession game = Boot(null, facebook: true))
+        {
+            dir = game.DataDir;
+            FacebookLogin(game, "fb" + Guid.NewGuid().ToString("N"));
+        }
+        using (GameSession game = Boot(dir, facebook: true, beforeBoot: () => SocialPlatformManager.GetInstance().currentPlatform = new LoggedInFacebook()))
+        {
+            Assert.Contains("buttons: loginDirectlyButton, switchPlatformButton\n", game.Run("seconds 4\nshow"));
+            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("click switchPlatformButton\nseconds 1\nshow"));
+            Assert.Equal(SocialPlatformEnum.None, SocialPlatformManager.GetInstance().currentSocialPlatformType);
+        }
+    }
+
     /// <summary>A boot with the device's Facebook app and the build's billing channel set (host settings GAME_FACEBOOK, GAME_CHANNEL).</summary>
-    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null)
+    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null, Action beforeBoot = null)
     {
         Environment.SetEnvironmentVariable("GAME_FACEBOOK", facebook ? "1" : null);
         Environment.SetEnvironmentVariable("GAME_CHANNEL", channel);
         try
         {
-            return new GameSession(true, dataDir);
+            return new GameSession(true, dataDir, beforeBoot);
         }
         finally
         {

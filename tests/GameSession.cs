@@ -18,13 +18,15 @@ public sealed class GameSession : IDisposable
     public readonly HostGame Host;
     public readonly string DataDir;
 
-    public GameSession(bool online = true, string dataDir = null)
+    /// <param name="beforeBoot">Runs after the statics are reset, before the boot (a test's own answer set into the game).</param>
+    public GameSession(bool online = true, string dataDir = null, Action beforeBoot = null)
     {
         DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
         ResetStatics();
+        if (beforeBoot != null) beforeBoot();
         Host = new HostGame();
         Host.RealTime = false;
         Host.Boot();
