@@ -64,6 +64,7 @@ public class SureBuyPanel : GameBasePanel
             info.shopTypeEnum = ShopTypeEnum.Item;
             info.itemType = ItemType.FiveMoreLife;
         }
-        _priceLabel.text = GameManager.Instance().ItemSystem.GetItemPropertyByType(info.itemType).price.ToString();
+        _priceLabel.text = info.shopTypeEnum == ShopTypeEnum.Item ? GameManager.Instance().ItemSystem.GetItemPropertyByType(info.itemType).price.ToString()
+            : Language.Get<string>("ShopPanel.Label.ItemByCash", info.purchaseProperty.price.ToString());
     }
 }

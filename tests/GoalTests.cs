@@ -160,7 +160,7 @@ public class GoalTests
             Assert.Equal("StartTree:1", Row(hammered, 4)[1]);
             Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
             // None left: the buy panel instead, by money: unpaid nothing, paid (the test's answer) one hammer.
-            Assert.Contains("panel SureBuyPanel", game.Run("click LevelItemComponent-1\nframes 3\nshow"));
+            Assert.Contains("panel SureBuyPanel\n  _priceLabel: ¥2", game.Run("click LevelItemComponent-1\nframes 3\nshow"));
             game.Run("click _yesButton\nframes 10");
             Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
             try
