@@ -224,7 +224,11 @@ public class HostGame
         {
             sb.Append("map guide: " + GuideMapManager.Instance.text.text + "\n");
         }
-        sb.Append(GuideManager.Instance() != null && GuideManager.Instance().camera.activeSelf && GuideManager.Instance().currentStep > 0 ? "guide step " + GuideManager.Instance().currentStep + "\n" : "");
+        GuideManager guide = GuideManager.Instance();
+        if (guide != null && guide.camera.activeSelf && guide.currentStep > 0)
+        {
+            sb.Append("guide step " + guide.currentStep + "\n");
+        }
         List<string> items = new List<string>();
         foreach (tk2dUIItem item in Object.FindObjectsOfType<tk2dUIItem>())
         {
@@ -397,12 +401,11 @@ public class HostGame
     private static GameObject Find(string path, bool clickable)
     {
         // "name#N": the N-th such object (from 0, oldest first), for rows of same-named copies.
-        int nth = path.Contains("#") ? int.Parse(path.Substring(path.IndexOf('#') + 1)) : -1;
-        string[] names = (nth < 0 ? path : path.Substring(0, path.IndexOf('#'))).Split('/');
-        List<GameObject> all = EngineDriver.AllObjects();
-        for (int i = nth < 0 ? all.Count - 1 : 0; nth < 0 ? i >= 0 : i < all.Count; i += nth < 0 ? -1 : 1)
+        string[] parts = path.Split('#');
+        string[] names = parts[0].Split('/');
+        List<GameObject> found = new List<GameObject>();
+        foreach (GameObject go in EngineDriver.AllObjects())
         {
-            GameObject go = all[i];
             if (!go.activeInHierarchy || (clickable && !TakesClick(go)))
             {
                 continue;
@@ -414,11 +417,12 @@ public class HostGame
                 t = t.parent;
                 n--;
             }
-            if (n < 0 && nth-- <= 0)
+            if (n < 0)
             {
-                return go;
+                found.Add(go);
             }
         }
-        return null;
+        int nth = parts.Length > 1 ? int.Parse(parts[1]) : found.Count - 1;
+        return nth >= 0 && nth < found.Count ? found[nth] : null;
     }
 }
