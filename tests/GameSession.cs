@@ -19,7 +19,8 @@ public sealed class GameSession : IDisposable
     public readonly string DataDir;
 
     /// <param name="beforeBoot">Runs after the statics are reset, before the boot (a test's own answer set into the game).</param>
-    public GameSession(bool online = true, string dataDir = null, Action beforeBoot = null)
+    /// <param name="testLevels">True: the levels are the tests' own layouts (tests/Levels), not the game's.</param>
+    public GameSession(bool online = true, string dataDir = null, Action beforeBoot = null, bool testLevels = false)
     {
         DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
@@ -27,7 +28,7 @@ public sealed class GameSession : IDisposable
         Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
         ResetStatics();
         if (beforeBoot != null) beforeBoot();
-        Host = new HostGame();
+        Host = new HostGame(testLevels ? Path.Combine(AppContext.BaseDirectory, "TestLevels") : null);
         Host.RealTime = false;
         Host.Boot();
     }
