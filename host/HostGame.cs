@@ -48,7 +48,7 @@ public class HostGame
 
     /// <summary>
     /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, show,
-    /// pause / resume (the app to the background and back: OnApplicationPause), quit. Returns the text to print ("" for none).
+    /// pause / resume (the app to the background and back: OnApplicationPause), push PAYLOAD, quit. Returns the text to print ("" for none).
     /// </summary>
     public string Execute(string command)
     {
@@ -71,6 +71,8 @@ public class HostGame
                 case "show": return Show();
                 case "pause": EngineDriver.SendApplicationPause(true); break;
                 case "resume": EngineDriver.SendApplicationPause(false); break;
+                // The push plug-in hands the payload to the game as native plug-ins do: a message to a named object.
+                case "push": GameObject.Find("RemotePushNotificator").SendMessage("HandlePushNotificationsReceived", arg); break;
                 case "quit": _quit = true; break;
                 default: return "unknown command: " + parts[0];
             }

@@ -336,10 +336,7 @@ public class EconomyTests
     /// <summary>The push plug-in's delivery while the app is in the background, then the return to it.</summary>
     private static string Push(GameSession game, string payload)
     {
-        EngineDriver.SendApplicationPause(true);
-        RemotePushNotificator.Instance.SendMessage("HandlePushNotificationsReceived", payload);
-        EngineDriver.SendApplicationPause(false);
-        return game.Run("seconds 2\nshow");
+        return game.Run("pause\npush " + payload + "\nresume\nseconds 2\nshow");
     }
 
     [Fact]
