@@ -894,8 +894,8 @@ public class Tile : TileBehaviour
 	/// <summary>
 	/// Detects an existing line of three through this tile, looking only right and down. Counts
 	/// start at 1 for this tile, so a count above 2 means three in a row. For every such line
-	/// found, the first Normal, Discolour, TimeBomb or TimeBonus tile along that ray gets a new
-	/// colour.
+	/// found, the first Normal, Discolour, TimeBomb or TimeBonus tile of that line gets a new
+	/// colour; a line with none of them is not counted as matched.
 	/// </summary>
 	public bool CheckTileMatched()
 	{
@@ -953,13 +953,13 @@ public class Tile : TileBehaviour
 		
 		if(rowMatched)
 		{
-			local = true;
-			foreach(RaycastHit2D hit in hit_1)
+			for(int i = 0; i < matchRowCount - 1; i++)
 			{
-				TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
+				TileContainerBase container = hit_1[i].collider.GetComponent<TileContainerBase>();
 				Tile tile = container.GetCurrentTile();
 				if(tile._tileType == TileTypeEnum.Normal || tile.tileType == TileTypeEnum.DiscolourTile || tile.tileType == TileTypeEnum.TimeBomb || tile.tileType == TileTypeEnum.TimeBonus)
 				{
+					local = true;
 					SwitchNeighbourTileEnum(tile);
 					break;
 				}
@@ -973,13 +973,13 @@ public class Tile : TileBehaviour
 		
 		if(colMatched)
 		{
-			local = true;
-			foreach(RaycastHit2D hit in hit_2)
+			for(int i = 0; i < matchColCount - 1; i++)
 			{
-				TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
+				TileContainerBase container = hit_2[i].collider.GetComponent<TileContainerBase>();
 				Tile tile = container.GetCurrentTile();
 				if(tile._tileType == TileTypeEnum.Normal || tile.tileType == TileTypeEnum.DiscolourTile || tile.tileType == TileTypeEnum.TimeBomb || tile.tileType == TileTypeEnum.TimeBonus)
 				{
+					local = true;
 					SwitchNeighbourTileEnum(tile);
 					break;
 				}

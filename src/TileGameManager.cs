@@ -3191,8 +3191,8 @@ public class TileGameManager : MonoBehaviour
 
 
     /// <summary>
-    /// Restarts from the first tile after any tile reports a self-match. It relies on
-    /// CheckTileMatched changing that tile, or it would recurse forever.
+    /// Restarts from the first tile after any tile reports a self-match, which CheckTileMatched
+    /// breaks by recolouring a tile of the line.
     /// </summary>
     public void InitTileNotSelfMatched()
     {

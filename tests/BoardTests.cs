@@ -18,9 +18,9 @@ public class BoardTests
     }
 
     /// <summary>A guest on the map (every level open for levels past 1), then Play on level n; seconds to wait after.</summary>
-    private static GameSession Open(int n, int seconds = 7)
+    private static GameSession Open(int n, int seconds = 7, bool testLevels = false)
     {
-        GameSession game = new GameSession();
+        GameSession game = new GameSession(testLevels: testLevels);
         Manager.openAllLevels = n > 1;
         game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\nclick TkChooseLevel-" + (n - 1)
             + "\nseconds 1\nclick _startButton\nseconds " + seconds);
@@ -186,6 +186,20 @@ public class BoardTests
             Assert.NotEmpty(Swaps(Board(shuffled), true));
             Assert.False(HasLine(Board(shuffled)));
             Assert.DoesNotContain("hint:", shuffled);
+            Assert.Contains("hint: ", game.Run("seconds 6\nshow"));
+        }
+    }
+
+    [Fact]
+    public void ShuffleLeavesALineOfTilesItCannotRecolourAndEnds()
+    {
+        // tests/Levels/Lv_001: colour star, double obstacle, colour star, all Tree, in the top row; the start shuffle meets them.
+        using (GameSession game = Open(1, testLevels: true))
+        {
+            string[][] board = Board(game.Run("show"));
+            Assert.Equal(new[] { "StartTree", "StartTree" }, new[] { board[0][0], board[0][2] });
+            Assert.StartsWith("DoubleObstacle", board[0][1]);
+            Assert.False(HasLine(board));
             Assert.Contains("hint: ", game.Run("seconds 6\nshow"));
         }
     }
