@@ -47,7 +47,8 @@ public class HostGame
     }
 
     /// <summary>
-    /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, show,
+    /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, key NAME (a KeyCode
+    /// pressed in the next frame), show,
     /// pause / resume (the app to the background and back: OnApplicationPause), quit. Returns the text to print ("" for none).
     /// </summary>
     public string Execute(string command)
@@ -67,6 +68,7 @@ public class HostGame
                 case "seconds": Run((int)Math.Round(float.Parse(arg, CultureInfo.InvariantCulture) * 30f)); break;
                 case "click": return Click(arg);
                 case "tap": return Tap(arg);
+                case "key": Input.SetKeyDownForFrame((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "drag": return Drag(arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 case "show": return Show();
                 case "pause": EngineDriver.SendApplicationPause(true); break;
@@ -194,7 +196,7 @@ public class HostGame
         return "";
     }
 
-    /// <summary>Open panels with their labels and live buttons, map buttons, and in a level the board.</summary>
+    /// <summary>Open panels with their labels and live buttons, the settings drawer, map buttons, and in a level the board.</summary>
     public string Show()
     {
         StringBuilder sb = new StringBuilder("scene " + Application.loadedLevelName + "\n");
@@ -212,6 +214,16 @@ public class HostGame
                 }
             }
             sb.Append("  buttons: " + string.Join(", ", Buttons(panel.gameObject)) + "\n");
+        }
+        // The settings drawer (the map's SettingComponent, the level's MenuPanel): open or not, and what its mute and notify sprites show.
+        foreach (MonoBehaviour d in new MonoBehaviour[] { Object.FindObjectOfType<SettingComponent>(), Object.FindObjectOfType<MenuPanel>() })
+        {
+            if (d != null)
+            {
+                Func<string, string> off = f => ((UISprite)Field(d, f)).enabled ? "off" : "on";
+                sb.Append("settings " + ((bool)Field(d, "setting") ? "open" : "closed") + ": music " + off("_musicMute") + ", sound " + off("_soundMute")
+                    + (d is SettingComponent ? ", notify " + off("_notifyEnable") : "") + "\n");
+            }
         }
         foreach (ExceptionTran notice in Object.FindObjectsOfType<ExceptionTran>())
         {

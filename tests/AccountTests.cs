@@ -116,15 +116,33 @@ public class AccountTests
         using (GameSession game = new GameSession())
         {
             dir = game.DataDir;
-            game.Run(Login + "\nclick _settingButton\nseconds 1\nclick _soundButton\nclick _soundButton\nclick _notifyButton\nseconds 1");
+            Assert.Contains("settings open: music on, sound on, notify on", game.Run(Login + "\nclick _settingButton\nseconds 1\nshow"));
+            // Music twice, sound twice within the 0.3 s cool-down (the second tap is not taken), notify once; then the drawer closes.
+            string drawer = game.Run("click _musicButton\nseconds 1\nclick _musicButton\nclick _soundButton\nclick _soundButton\nclick _notifyButton\nseconds 1\nclick _cancelButton\nseconds 1\nshow");
+            Assert.Contains("settings closed: music on, sound off, notify off", drawer);
             Assert.Equal("100", EasySaveManager.LoadCommonString("CommonInfo", "PlayerSetInfo"));
         }
         using (GameSession game = new GameSession(dataDir: dir))
         {
-            game.Run(Login);
-            GameManager.SettingEnableStruct set = GameManager.Instance().GetPlayerSetting();
-            Assert.True(set.musicEnable && !set.soundEnable && !set.notifyEnable);
-            Assert.True(Object.FindObjectOfType<SettingComponent>()._notifyEnable.enabled);
+            // The channel's own sound setting (AndGame: on) prevails over the saved sound off; notify stays off.
+            Assert.Contains("settings closed: music on, sound on, notify off", game.Run(Login + "\nshow"));
+            Assert.Equal("100", EasySaveManager.LoadCommonString("CommonInfo", "PlayerSetInfo"));
+        }
+    }
+
+    [Fact]
+    public void QuitAsksFirstWhereTheChannelHasNoExitWindowOfItsOwn()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.DoesNotContain("panel SureLeavePanel", game.Run(Login + "\nkey Escape\nframes 1\nshow"));
+        }
+        using (GameSession game = Boot(null, channel: "WoStore"))
+        {
+            Assert.Contains("panel SureLeavePanel\n  buttons: _yesButton, _noButton, _closeButton", game.Run(Login + "\nkey Escape\nframes 1\nshow"));
+            Assert.DoesNotContain("panel SureLeavePanel", game.Run("click _noButton\nseconds 1\nshow"));
+            game.Run("click _settingButton\nseconds 1\nclick quitButton\nseconds 1\nclick _yesButton");
+            Assert.True(game.Host.Quit);
         }
     }
 
@@ -226,18 +244,6 @@ public class AccountTests
             Assert.Contains("_coinLabel: 38", map);
             Assert.Contains("_starLabel: 3/27", map);
             Assert.Equal(7, EasySaveManager.LoadInt(SystemInfo.deviceUniqueIdentifier, "PlayerInfo", "EnergySize"));
-        }
-    }
-
-    [Fact]
-    public void PlayerSettingStringIsMusicSoundNotify()
-    {
-        using (GameSession game = new GameSession(online: false))
-        {
-            GameManager.Instance().SavePlayerSetting(new GameManager.SettingEnableStruct { musicEnable = false, soundEnable = true, notifyEnable = true });
-            Assert.Equal("011", EasySaveManager.LoadCommonString("CommonInfo", "PlayerSetInfo"));
-            GameManager.SettingEnableStruct set = GameManager.Instance().GetPlayerSetting();
-            Assert.True(!set.musicEnable && set.soundEnable && set.notifyEnable);
         }
     }
 

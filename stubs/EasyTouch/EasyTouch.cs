@@ -97,21 +97,6 @@ public class EasyTouch : MonoBehaviour
         return best;
     }
 
-    public static void RaiseTouchStart(Gesture gesture)
-    {
-        Raise(On_TouchStart, gesture);
-    }
-
-    public static void RaiseTouchDown(Gesture gesture)
-    {
-        Raise(On_TouchDown, gesture);
-    }
-
-    public static void RaiseTouchUp(Gesture gesture)
-    {
-        Raise(On_TouchUp, gesture);
-    }
-
     public static void RaiseSimpleTap(Gesture gesture)
     {
         Raise(On_SimpleTap, gesture);
@@ -125,21 +110,6 @@ public class EasyTouch : MonoBehaviour
     public static void RaiseDrag(Gesture gesture)
     {
         Raise(On_Drag, gesture);
-    }
-
-    public static void RaiseSwipeStart(Gesture gesture)
-    {
-        Raise(On_SwipeStart, gesture);
-    }
-
-    public static void RaiseSwipe(Gesture gesture)
-    {
-        Raise(On_Swipe, gesture);
-    }
-
-    public static void RaiseSwipeEnd(Gesture gesture)
-    {
-        Raise(On_SwipeEnd, gesture);
     }
 
     /// <summary>Each handler is called in turn; one that throws is logged and the rest still run.</summary>

@@ -54,7 +54,6 @@ namespace UnityEngine
 
         /// <summary>Parameters and weights are only stored (no state machine).</summary>
         public void SetBool(string name, bool value) { _params[name] = value; }
-        public void SetTrigger(string name) { _params[name] = true; }
         public void SetLayerWeight(int layerIndex, float weight) { _weights[layerIndex] = weight; }
 
         private void OnEnable() { Restart(0f); }

@@ -13,10 +13,8 @@ namespace UnityEngine
     public static class Application
     {
         internal static string _loadedLevelName = "";
-        internal static int _loadedLevel = -1;
 
         public static string loadedLevelName { get { return _loadedLevelName; } }
-        public static int loadedLevel { get { return _loadedLevel; } }
         /// <summary>Loads at the start of the next frame.</summary>
         public static void LoadLevel(string name) { EngineDriver.QueueLoad(name, false); }
         public static void LoadLevelAdditive(string name) { EngineDriver.QueueLoad(name, true); }

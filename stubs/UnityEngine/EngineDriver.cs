@@ -53,7 +53,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour && c._awoken && !c._destroyed) SendWith(c, "OnApplicationPause", paused);
         }
 
-        public static void RunSeconds(float s) { Step((int)Math.Round(s * 30f)); }
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
         public static void Step()
         {
@@ -90,7 +89,7 @@ namespace UnityEngine
             Coroutines._all.Clear(); Invokes.Clear();
             _suspend = _sceneBuild = _buildingAsset = _noFill = 0;
             _time = 0; frame = 0; QuitRequested = false;
-            Application._loadedLevelName = ""; Application._loadedLevel = -1;
+            Application._loadedLevelName = "";
             PlayerPrefs.Unload(); Resources.ClearCache(); Input.Clear(); Random.Seed(Random.DefaultSeed);
         }
 
@@ -281,7 +280,6 @@ namespace UnityEngine
                 foreach (GameObject root in AllRoots()) if (!root._dontDestroy) DestroyNow(root, true);
             int index = _sceneOrder.IndexOf(name);
             Application._loadedLevelName = name;
-            Application._loadedLevel = index;
             RunBuild(build);
             op._done = true;
             if (!op._additive)

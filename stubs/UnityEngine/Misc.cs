@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return 1f / 30f; } }
         public static float time { get { return (float)EngineDriver._time; } }
-        public static int frameCount { get { return EngineDriver.frame; } }
     }
 
     public enum KeyCode { None = 0, Escape = 27, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9 }
@@ -44,12 +43,9 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button == 0 && _mouseUp; }
 
         /// <summary>Key pressed and released during the next frame.</summary>
-        public static void SetKeyDownForFrame(KeyCode key) { _nextDown.Add(key); }
-        public static void SetKeyUpForFrame(KeyCode key) { _nextUp.Add(key); }
+        public static void SetKeyDownForFrame(KeyCode key) { _nextDown.Add(key); _nextUp.Add(key); }
         /// <summary>Left button pressed and released during the next frame, at this screen point.</summary>
         public static void ClickForFrame(Vector3 screenPos) { mousePosition = screenPos; _nextMouseDown = _nextMouseUp = true; }
-        public static void MouseDownForFrame(Vector3 screenPos) { mousePosition = screenPos; _nextMouseDown = true; }
-        public static void MouseUpForFrame(Vector3 screenPos) { mousePosition = screenPos; _nextMouseUp = true; }
 
         internal static void BeginFrame()
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool _destroyed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-        public int GetInstanceID() { return _id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other)

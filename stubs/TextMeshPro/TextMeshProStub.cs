@@ -1,3 +1,4 @@
+// Stand-in for the TextMeshPro plugin: its text object (the string and the line width it wraps at).
 /// <summary>
 /// The text object a TextMeshProController drives: its string and the line width it wraps at.
 /// </summary>
