@@ -48,7 +48,7 @@ public class HostGame
 
     /// <summary>
     /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, key NAME (a KeyCode
-    /// pressed in the next frame), show,
+    /// pressed and released in the next frame), show,
     /// pause / resume (the app to the background and back: OnApplicationPause), quit. Returns the text to print ("" for none).
     /// </summary>
     public string Execute(string command)
