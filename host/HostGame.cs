@@ -68,6 +68,7 @@ public class HostGame
                 case "click": return Click(arg);
                 case "tap": return Tap(arg);
                 case "drag": return Drag(arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                case "type": return TypeText(arg);
                 case "show": return Show();
                 case "pause": EngineDriver.SendApplicationPause(true); break;
                 case "resume": EngineDriver.SendApplicationPause(false); break;
@@ -114,6 +115,20 @@ public class HostGame
             return "click: " + name + " is hidden or disabled";
         }
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        return "";
+    }
+
+    /// <summary>A player's typing: "type NAME TEXT" puts the text (the rest of the line) into the NGUI input NAME.</summary>
+    private static string TypeText(string arg)
+    {
+        string[] a = arg.Split(new[] { ' ' }, 2);
+        GameObject go = Find(a[0], false);
+        UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+        if (input == null)
+        {
+            return "type: no active input " + a[0];
+        }
+        input.value = a.Length > 1 ? a[1] : "";
         return "";
     }
 

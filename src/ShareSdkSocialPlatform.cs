@@ -6,8 +6,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Shares a captured high-score screenshot through the ShareSDK share menu; the other social
-/// features throw NotImplementedException.
+/// Shares a captured high-score screenshot, and invites, through the ShareSDK share menu; the
+/// other social features throw NotImplementedException.
 /// </summary>
 public class ShareSdkSocialPlatform : SocialPlatformBase
 {
@@ -95,9 +95,18 @@ public class ShareSdkSocialPlatform : SocialPlatformBase
 		throw new System.NotImplementedException();
 	}
 
+	/// <summary>
+	/// Invites through the share menu: the title and message, no screenshot.
+	/// </summary>
 	public override void InviteFriends(string title, string message, bool frictionless, int limit, System.Action<bool> callback)
 	{
-		throw new System.NotImplementedException();
+				init();
+				Hashtable content = new Hashtable();
+				content["title"] = title;
+				content["content"] = message;
+				ShareResultEvent response = new cn.sharesdk.unity3d.ShareResultEvent(ShareResultHandler);
+				response += AnswerTo(callback);
+				ShareSDK.showShareMenu(null, content, 100, 100, cn.sharesdk.unity3d.MenuArrowDirection.Up, response);
 	}
 
 	public override void PostScore(int levelId)
@@ -153,9 +162,24 @@ public class ShareSdkSocialPlatform : SocialPlatformBase
 				content["disableSSOWhenAuthorize"] = false;
 				content["shareTheme"] = "classic";
 				ShareResultEvent response = new cn.sharesdk.unity3d.ShareResultEvent(ShareResultHandler);
+				response += AnswerTo(callback);
 				// The menu is anchored at (100, 100) with an upward arrow; the share outcome goes
-				// only to ShareResultHandler.
+				// to ShareResultHandler, then to the callback.
 				ShareSDK.showShareMenu(null, content, 100, 100, cn.sharesdk.unity3d.MenuArrowDirection.Up, response);
+	}
+
+	/// <summary>
+	/// Hands the share outcome on to the caller's callback: true only on Success.
+	/// </summary>
+	ShareResultEvent AnswerTo(System.Action<bool> callback)
+	{
+		return delegate(cn.sharesdk.unity3d.ResponseState state, cn.sharesdk.unity3d.PlatformType type, Hashtable shareInfo, Hashtable error, bool end)
+		{
+			if (callback != null)
+			{
+				callback(state == cn.sharesdk.unity3d.ResponseState.Success);
+			}
+		};
 	}
 
 	/// <summary>

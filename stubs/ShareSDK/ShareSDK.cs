@@ -1,5 +1,6 @@
-// Stand-in for ShareSDK: cn.sharesdk.unity3d (no share service: calls report nothing back; open and the callback object log a line).
+// Stand-in for ShareSDK: cn.sharesdk.unity3d (no share service: the share menu prints what it was given and answers its result handler; open and the callback object log a line).
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace cn.sharesdk.unity3d
@@ -28,6 +29,8 @@ namespace cn.sharesdk.unity3d
 
     public class ShareSDK
     {
+        private static List<PlatformType> _configured = new List<PlatformType>();
+
         public static void open(string appKey)
         {
             Debug.Log("ShareSDK.open(" + appKey + ")");
@@ -40,11 +43,35 @@ namespace cn.sharesdk.unity3d
 
         public static void setPlatformConfig(PlatformType type, Hashtable configInfo)
         {
+            if (!_configured.Contains(type))
+            {
+                _configured.Add(type);
+            }
         }
 
-        /// <summary>No menu is shown and no one picks a platform, so the result callback is never called.</summary>
+        /// <summary>
+        /// No menu is shown and no one picks: prints the content and answers the handler at once, shared
+        /// on the first platform offered (types, else those configured), or failed when there is none.
+        /// </summary>
         public static void showShareMenu(PlatformType[] types, Hashtable content, int x, int y, MenuArrowDirection direction, ShareResultEvent resultHandler)
         {
+            List<string> entries = new List<string>();
+            foreach (DictionaryEntry e in content)
+            {
+                entries.Add(e.Key + "=" + e.Value);
+            }
+            entries.Sort(System.StringComparer.Ordinal);
+            Debug.Log("ShareSDK.showShareMenu(" + string.Join(", ", entries) + ")");
+            List<PlatformType> offered = types != null ? new List<PlatformType>(types) : _configured;
+            if (offered.Count == 0)
+            {
+                Hashtable error = new Hashtable();
+                error["error_code"] = -1;
+                error["error_msg"] = "no platform configured";
+                resultHandler(ResponseState.Fail, default(PlatformType), null, error, true);
+                return;
+            }
+            resultHandler(ResponseState.Success, offered[0], content, null, true);
         }
     }
 }
