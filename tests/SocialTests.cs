@@ -258,6 +258,29 @@ public class SocialTests
     }
 
     [Fact]
+    public void M20_WinPanelSharesThroughPostPanelAndInvitesThroughTheShareService()
+    {
+        using (GameSession game = new GameSession())
+        {
+            // Level 8 is won by one match that drops its item to the ground (every level open: the game's own switch).
+            Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
+            game.Run(Login + "\nclick TkChooseLevel-7\nseconds 1\nclick _startButton\nseconds 7");
+            Assert.Contains("panel WinTipsPanel", game.Run("drag 2 5 Left\nseconds 12\nshow"));
+            // Closed unposted: only the buttons come back.
+            string closed = Logged(() => game.Run("click _shareButton\nseconds 1\nclick closeButton\nseconds 1\nshow"));
+            Assert.DoesNotContain("showShareMenu", closed);
+            Assert.True(closed.Contains("buttons: _nextButton, _closeButton, _shareButton, _inviteButton"), closed);
+            // Posted with the field left empty: the level's three-star text, then the service's answer.
+            string shared = Logged(() => game.Run("click _shareButton\nseconds 1\nclick postButton\nseconds 1\nshow"));
+            Assert.Contains("ShareSDK.showShareMenu(content=Three stars on level 8!", shared);
+            Assert.Contains("notice: Shared!", shared);
+            string invited = Logged(() => game.Run("seconds 7\nclick _inviteButton\nseconds 1\nshow"));
+            Assert.Contains("ShareSDK.showShareMenu(content=I passed level 8. Come and play with me!, title=Play with me)", invited);
+            Assert.Contains("notice: Invite sent", invited);
+        }
+    }
+
+    [Fact]
     public void EditorToolEncryptsThePlainConfigsIntoTheShippedFiles()
     {
         using (GameSession game = new GameSession())

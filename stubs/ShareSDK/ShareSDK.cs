@@ -29,7 +29,7 @@ namespace cn.sharesdk.unity3d
 
     public class ShareSDK
     {
-        private static List<PlatformType> _configured = new List<PlatformType>();
+        private static List<PlatformType> _configured;
 
         public static void open(string appKey)
         {
@@ -43,6 +43,7 @@ namespace cn.sharesdk.unity3d
 
         public static void setPlatformConfig(PlatformType type, Hashtable configInfo)
         {
+            _configured = _configured ?? new List<PlatformType>();
             if (!_configured.Contains(type))
             {
                 _configured.Add(type);
@@ -62,7 +63,7 @@ namespace cn.sharesdk.unity3d
             }
             entries.Sort(System.StringComparer.Ordinal);
             Debug.Log("ShareSDK.showShareMenu(" + string.Join(", ", entries) + ")");
-            List<PlatformType> offered = types != null ? new List<PlatformType>(types) : _configured;
+            List<PlatformType> offered = new List<PlatformType>(types ?? (IEnumerable<PlatformType>)_configured ?? new PlatformType[0]);
             if (offered.Count == 0)
             {
                 Hashtable error = new Hashtable();
