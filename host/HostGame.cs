@@ -48,7 +48,7 @@ public class HostGame
 
     /// <summary>
     /// One command: frames N, seconds S, click NAME, tap NAME|X Y, drag X Y Left|Right|Up|Down, key NAME (a KeyCode
-    /// pressed and released in the next frame), show,
+    /// pressed and released in the next frame), type NAME TEXT, show,
     /// pause / resume (the app to the background and back: OnApplicationPause), push PAYLOAD, quit. Returns the text to print ("" for none).
     /// </summary>
     public string Execute(string command)
@@ -70,6 +70,7 @@ public class HostGame
                 case "tap": return Tap(arg);
                 case "key": Input.SetKeyDownForFrame((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "drag": return Drag(arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                case "type": return TypeText(arg);
                 case "show": return Show();
                 case "pause": EngineDriver.SendApplicationPause(true); break;
                 case "resume": EngineDriver.SendApplicationPause(false); break;
@@ -118,6 +119,20 @@ public class HostGame
             return "click: " + name + " is hidden or disabled";
         }
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        return "";
+    }
+
+    /// <summary>A player's typing: "type NAME TEXT" puts the text (the rest of the line) into the NGUI input NAME.</summary>
+    private static string TypeText(string arg)
+    {
+        string[] a = arg.Split(new[] { ' ' }, 2);
+        GameObject go = Find(a[0], false);
+        UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+        if (input == null)
+        {
+            return "type: no active input " + a[0];
+        }
+        input.value = a.Length > 1 ? a[1] : "";
         return "";
     }
 
