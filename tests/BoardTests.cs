@@ -175,6 +175,8 @@ public class BoardTests
         {
             int shuffles = 0;
             Manager.OnShowNoMatchedEvent += () => shuffles++;
+            string notice = null;
+            Manager.OnShowNoMatchedEvent += () => notice = game.Run("show");
             // A drag onto an empty cell (a wall) does nothing.
             Assert.Contains("moves used 0", game.Run("drag 1 1 Left\nseconds 2\nshow"));
             string dead = game.Run("drag 1 1 Up\nseconds 1\nshow");
@@ -182,6 +184,8 @@ public class BoardTests
             Assert.Empty(Swaps(Board(dead), true));
             string shuffled = game.Run("seconds 3\nshow");
             Assert.Equal(1, shuffles);
+            Assert.Contains("NoMatchLabel: No more moves!", notice);
+            Assert.DoesNotContain("No more moves", shuffled);
             Assert.DoesNotContain("Water", shuffled);
             Assert.NotEmpty(Swaps(Board(shuffled), true));
             Assert.False(HasLine(Board(shuffled)));

@@ -96,12 +96,16 @@ public class GoalTests
         {
             Assert.Contains("FryingPan", game.Run("show"));
             Assert.Contains("\"locked\": \"1\"", Record(game, "009"));
+            string award = null;
+            Object.FindObjectOfType<TileGameManager>().OnShowAwardTimeEvent += () => award = game.Run("show");
             // The match below lets the item fall to the ground row, where it is collected.
             string won = game.Run("drag 2 5 Left\nseconds 12\nshow");
             Assert.DoesNotContain("FryingPan", won);
             Assert.Contains("_collLabel: 0", won);
             Assert.Contains("panel WinTipsPanel", won);
             Assert.Contains("_levelLabel: Level 8", won);
+            Assert.Contains("AwardLabel: Award time!", award);
+            Assert.DoesNotContain("Award time", won);
             // Award time: the 4 moves left became line specials and fired, 160 + 1200 points, 2 stars (60, 1000, 3000).
             Assert.Contains("_scoreLabel: 1360", won);
             string record = Record(game, "008");
@@ -158,6 +162,7 @@ public class GoalTests
             // Hammer on the colour star: one of its two hits.
             string hammered = game.Run("click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 1 4\nseconds 3\nshow");
             Assert.Equal("StartTree:1", Row(hammered, 4)[1]);
+            Assert.DoesNotContain("itemNameLabel", hammered);
             Assert.Equal(0, items.GetItemCount(ItemType.Hammer));
             // None left: the buy panel instead, by money: unpaid nothing, paid (the test's answer) one hammer.
             Assert.Contains("panel SureBuyPanel\n  _priceLabel: ¥2", game.Run("click LevelItemComponent-1\nframes 3\nshow"));
@@ -177,6 +182,7 @@ public class GoalTests
             Assert.Equal("FlowerTSpecial", Row(crossed, 1)[4]);
             string striped = game.Run("click LevelItemComponent-2\nframes 3\nclick useButton\nframes 10\ntap 4 0\nframes 3\nclick _horizatolButton\nseconds 3\nshow");
             Assert.Equal("TreeHorizontalSpecial", Row(striped, 0)[4]);
+            Assert.DoesNotContain("_horizatolButton", striped);
             Assert.Contains("_typeCountLabel: 35", game.Run("click LevelItemComponent-0\nframes 3\nclick useButton\nseconds 2\nshow"));
             Assert.Equal(0, items.GetItemCount(ItemType.CrossMagicStick) + items.GetItemCount(ItemType.HorizontalMagicStick) + items.GetItemCount(ItemType.FiveMoreSteps));
             Assert.Contains("moves used 0", striped);
@@ -215,6 +221,7 @@ public class GoalTests
         {
             Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
             game.Run("seconds 10\nclick GuestButton\nseconds 5\nclick TkChooseLevel-11\nseconds 1");
+            Assert.Contains("useButton is hidden or disabled", game.Run("click useButton"));
             Assert.Contains("itemNameLabel: Score Booster", game.Run("click LevelItemComponent(Clone)\nframes 5\nshow"));
             game.Run("click useButton\nframes 5\nclick _startButton\nseconds 7");
             Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.RaiseTenPerDestroyer));

@@ -76,11 +76,14 @@ public class SocialTests
             Assert.Contains("_livesLabel: 4", mail);
             Assert.Contains("msg: Someone sent you a life", mail);
             Assert.Contains("msg: Someone asks you for a life", mail);
+            Assert.Contains("_mailcountLabel: 2", mail);
             string done = game.Run("click MessageComponent_0/yesButton\nseconds 1\nclick MessageComponent_1/yesButton\nseconds 1\nshow");
             Assert.Contains("_livesLabel: 5", done);
             Assert.DoesNotContain("msg: Someone", done);
             Assert.Equal("{\"data\":[]}", Server("checkRequest", "player_id=" + me));
             Assert.Contains("\"player_id\":\"" + me + "\",\"m_type\":\"Send\",\"data\":\"Send:Life\"", Server("checkRequest", "player_id=friend1"));
+            // Closing the mail box counts the mails again: none left, the count goes.
+            Assert.DoesNotContain("_mailcountLabel", game.Run("click _closeButton\nseconds 1\nshow"));
         }
     }
 
