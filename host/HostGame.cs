@@ -241,6 +241,10 @@ public class HostGame
         {
             sb.Append("map buttons (" + items.Count + "): " + string.Join(", ", items.GetRange(0, Math.Min(8, items.Count))) + (items.Count > 8 ? ", ..." : "") + "\n");
         }
+        foreach (PlayerPosParent marker in Object.FindObjectsOfType<PlayerPosParent>())
+        {
+            marker.infoList.ForEach(p => sb.Append("map player " + p.playerID + " at level " + marker.levelID + ", stars " + p.starCountLabel.text + "\n"));
+        }
         TileGameLayout layout = Object.FindObjectOfType<TileGameLayout>();
         if (layout != null)
         {

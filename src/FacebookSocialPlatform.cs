@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Every query here returns null and every action does nothing, so callers must handle null lists
-/// and ids.
+/// Hands on to the Facebook app (FacebookSignIn): its session, the player's friends who play the game,
+/// invites, requests and posts. The friends' game data is on the game server, asked for by their ids.
 /// </summary>
 public class FacebookSocialPlatform : SocialPlatformBase {
     #region SocialPlatformBase implementation
@@ -14,23 +14,34 @@ public class FacebookSocialPlatform : SocialPlatformBase {
 
     public override string GetPlayerId()
     { 
-		return null;
+		return userId;
     }
 
 	public override string GetNickName()
 	{
-		return null;
+		return nickName;
     }
+	/// <summary>
+	/// The app answers on a later frame, after the caller has armed its timeout.
+	/// </summary>
 	public override void Login ()
 	{
+		ScheduledTaskManager.main.WaitForFrame(1).Then(delegate
+		{
+			userId = FacebookSignIn.LogIn();
+			nickName = userId;
+			OnUserLogIn();
+			OnUserInfoArrive(new SocialPlayerInfo { id = userId, nickName = nickName, profilePictureAddress = FacebookSignIn.PictureAddress(userId) });
+		});
     }
 	public override void Logout ()
 	{
+		FacebookSignIn.LogOut();
     }
 
     public override List<string> GetInGameFriendIds ( int limit = 0 )
     { 
-		return null;
+		return FacebookSignIn.Friends();
     }
     public override List<SocialPlayerInfo> GetFriendsInfosByIds(List<string> ids)
     {
@@ -38,7 +49,11 @@ public class FacebookSocialPlatform : SocialPlatformBase {
     }
 	public override SocialPlayerInfo GetFriendInfoById(string id)
 	{
-		return null;
+		if (!FacebookSignIn.Friends().Contains(id))
+		{
+			return null;
+		}
+		return new SocialPlayerInfo { id = id, nickName = id, profilePictureAddress = FacebookSignIn.PictureAddress(id) };
     }
 	public override List<string> GetInvitableFriendIds()
 	{
@@ -50,12 +65,12 @@ public class FacebookSocialPlatform : SocialPlatformBase {
     }
 
 
-	/// <summary>
-	/// The callback is never invoked, so code waiting on it gets no result.
-	/// </summary>
 	public override void InviteFriends(string title, string message , bool frictionless ,
 									   int limit, Action<bool> callback)
     {
+		bool sent = FacebookSignIn.Send("invite", "friends", message);
+		if (callback != null)
+			callback(sent);
     }
 
 	public override void PostScore(int levelId)
@@ -63,12 +78,18 @@ public class FacebookSocialPlatform : SocialPlatformBase {
     }
 	public override void PostScreen(string description = null , Action<bool> callback = null)
 	{
+		bool sent = FacebookSignIn.Send("post", "feed", description);
+		if (callback != null)
+			callback(sent);
     }
 	public override void GetFriendsProgress(Action<Dictionary<string, int>> callback)
 	{
     }
 	public override void DoFriendRequest(List<string> selectedFriends, string title, string message , Dictionary<string, string> data , Action<bool> callback )
 	{
+		bool sent = FacebookSignIn.Send("request", string.Join(",", selectedFriends), message);
+		if (callback != null)
+			callback(sent);
     }
     #endregion
 
@@ -80,14 +101,15 @@ public class FacebookSocialPlatform : SocialPlatformBase {
 	}
 
 	/// <summary>
-	/// The callback is never invoked here either, so a login check through this platform never
-	/// completes.
+	/// True while the app keeps a session from an earlier login.
 	/// </summary>
 	public override void SSOLoginStatusCheck(Action<bool> callback)
 	{
+		callback(FacebookSignIn.SessionUser != null);
 	}
 
 	public override void GetUserProfilePicture(string userID, int width, int height)
 	{
+		OnUserProfilePictureArrive(userID, FacebookSignIn.PictureAddress(userID));
     }
 }

@@ -1,21 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// The map scene's first panel: it hands over to the MapPanel on the next frame, opening it with
-/// itself as parent, which is when BackGroundControl builds the level map and places the player.
+/// The map scene's first panel: it hands over to the MapPanel as it opens, opening it with itself
+/// as parent, which is when BackGroundControl builds the level map and places the player. The
+/// MapPanel is then there for the answers to what BackGroundControl.Start asked the server.
 /// </summary>
 public class PassLevelPanel : GameBasePanel
 {
     public override void Open(WindowInfo info)
     {
         base.Open(info);
-        ScheduledTaskManager.main.WaitForFrame(1).Then(() =>
-        {
-            PanelController.HidePanel(UIPanelEnum.PassLevelPanel);
+        PanelController.HidePanel(UIPanelEnum.PassLevelPanel);
 
-            WindowInfo mapInfo = new WindowInfo();
-            mapInfo.parentPanel = UIPanelEnum.PassLevelPanel;
-            PanelController.DisplayPanel(UIPanelEnum.MapPanel, mapInfo);
-        });
+        WindowInfo mapInfo = new WindowInfo();
+        mapInfo.parentPanel = UIPanelEnum.PassLevelPanel;
+        PanelController.DisplayPanel(UIPanelEnum.MapPanel, mapInfo);
     }
 }
