@@ -17,40 +17,46 @@ public class AccountTests
     private const string Login = "seconds 3\nclick GuestButton\nseconds 5";
 
     [Fact]
-    public void FacebookLoginWithoutAnAnswerTimesOutBackToTheButtons()
+    public void FacebookLoginSignsInTheAppsUserAndTheNextStartLogsInDirectly()
     {
+        string dir;
+        string user = "fb" + Guid.NewGuid().ToString("N");
         using (GameSession game = Boot(null, facebook: true))
         {
-            Assert.Contains("buttons: GuestButton, FacebookButton", game.Run("seconds 3\nshow"));
-            Assert.Contains("hidden or disabled", game.Run("click FacebookButton\nclick FacebookButton"));
-            Assert.Contains("buttons: \n", game.Run("seconds 4\nshow"));
-            string back = game.Run("seconds 2\nshow");
-            Assert.Contains("buttons: GuestButton, FacebookButton", back);
-            Assert.Contains("notice: Network connection needed", back);
+            dir = game.DataDir;
+            Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", user);
+            Assert.Contains("scene UITest", game.Run("seconds 3\nclick FacebookButton\nseconds 5\nshow"));
+            Assert.Equal(user, Object.FindObjectOfType<ConnectionManager>().OpenID);
+        }
+        using (GameSession game = Boot(dir, facebook: true))
+        {
+            // The app kept the session: the game offers to go on with it.
+            Assert.Contains("buttons: loginDirectlyButton, switchPlatformButton\n", game.Run("seconds 4\nshow"));
+            Assert.Contains("scene UITest", game.Run("click loginDirectlyButton\nseconds 5\nshow"));
+            Assert.Equal(user, Object.FindObjectOfType<ConnectionManager>().OpenID);
         }
     }
 
     [Fact]
-    public void FacebookLoginAsksWhichDataToKeepWhenAGuestHadPlayed()
+    public void SwitchPlatformLogsOutAndAGuestWhoPlayedIsAskedWhichDataToKeep()
     {
         string dir;
-        string id = "fb" + Guid.NewGuid().ToString("N");
         using (GameSession game = Boot(null, facebook: true))
         {
             dir = game.DataDir;
-            FacebookLogin(game, id);
-            Assert.Contains("scene UITest", game.Run("show"));
+            Assert.Contains("scene UITest", game.Run("seconds 3\nclick FacebookButton\nseconds 5\nshow"));
         }
         using (GameSession game = Boot(dir, facebook: true))
         {
-            // The Facebook session check never answers: after its 3 s the plain login list, no switch buttons.
-            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("seconds 4\nshow"));
+            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("seconds 4\nclick switchPlatformButton\nseconds 1\nshow"));
+            Assert.Equal(SocialPlatformEnum.None, SocialPlatformManager.GetInstance().currentSocialPlatformType);
             Assert.Contains("_coinLabel: 73", game.Run("click GuestButton\nseconds 5\nclick _shopButton\nseconds 1\nclick ItemComponent3\nseconds 1\nshow"));
         }
         using (GameSession game = Boot(dir, facebook: true))
         {
-            FacebookLogin(game, id);
-            string ask = game.Run("show");
+            // Logged out of the app: the plain login list.
+            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("seconds 4\nshow"));
+            string ask = game.Run("click FacebookButton\nseconds 5\nshow");
             Assert.Contains("panel DataRemindPanel", ask);
             Assert.DoesNotContain("scene UITest", ask);
             string map = game.Run("click localButton\nseconds 5\nshow");
@@ -241,62 +247,20 @@ public class AccountTests
         }
     }
 
-    /// <summary>The Facebook app's answer to the session check: still logged in (the game's platform has no SDK that would answer).</summary>
-    private class LoggedInFacebook : FacebookSocialPlatform
-    {
-        public override void SSOLoginStatusCheck(Action<bool> callback)
-        {
-            callback(true);
-        }
-    }
-
-    [Fact]
-    public void SwitchPlatformLogsOutOfTheFacebookSessionBackToTheLoginList()
-    {
-        string dir;
-        using (GameSession game = Boot(null, facebook: true))
-        {
-            dir = game.DataDir;
-            FacebookLogin(game, "fb" + Guid.NewGuid().ToString("N"));
-        }
-        using (GameSession game = Boot(dir, facebook: true, beforeBoot: () => SocialPlatformManager.GetInstance().currentPlatform = new LoggedInFacebook()))
-        {
-            Assert.Contains("buttons: loginDirectlyButton, switchPlatformButton\n", game.Run("seconds 4\nshow"));
-            Assert.Contains("buttons: GuestButton, FacebookButton\n", game.Run("click switchPlatformButton\nseconds 1\nshow"));
-            Assert.Equal(SocialPlatformEnum.None, SocialPlatformManager.GetInstance().currentSocialPlatformType);
-        }
-    }
-
     /// <summary>A boot with the device's Facebook app and the build's billing channel set (host settings GAME_FACEBOOK, GAME_CHANNEL).</summary>
-    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null, Action beforeBoot = null)
+    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null)
     {
         Environment.SetEnvironmentVariable("GAME_FACEBOOK", facebook ? "1" : null);
         Environment.SetEnvironmentVariable("GAME_CHANNEL", channel);
         try
         {
-            return new GameSession(true, dataDir, beforeBoot);
+            return new GameSession(true, dataDir);
         }
         finally
         {
             Environment.SetEnvironmentVariable("GAME_FACEBOOK", null);
             Environment.SetEnvironmentVariable("GAME_CHANNEL", null);
         }
-    }
-
-    /// <summary>Taps Facebook, and the Facebook app answers as the player with that id (the game's platform has no SDK that would).</summary>
-    private static void FacebookLogin(GameSession game, string id)
-    {
-        game.Run("seconds 4\nclick FacebookButton\nframes 1");
-        SocialPlatformBase platform = SocialPlatformManager.GetInstance().currentPlatform;
-        Raise(platform, "OnUserLoggedIn");
-        Raise(platform, "OnUserInfoArrived", new SocialPlayerInfo { id = id, nickName = "fb", profilePictureAddress = "http://graph.example/" + id });
-        game.Run("seconds 5");
-    }
-
-    private static void Raise(object source, string name, params object[] args)
-    {
-        Delegate handlers = (Delegate)typeof(SocialPlatformBase).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(source);
-        handlers.DynamicInvoke(args);
     }
 
     /// <summary>A request of this device's player to the game server, as another copy of the game would send it.</summary>

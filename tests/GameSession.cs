@@ -26,6 +26,9 @@ public sealed class GameSession : IDisposable
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
+        // The Facebook app's user and friends: set by a test for its own session only.
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", null);
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_FRIENDS", null);
         ResetStatics();
         if (beforeBoot != null) beforeBoot();
         Host = new HostGame(testLevels ? Path.Combine(AppContext.BaseDirectory, "TestLevels") : null);

@@ -16,6 +16,7 @@ using Object = UnityEngine.Object;
 public class SocialTests
 {
     private const string Login = "seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1";
+    private const string FacebookLogin = "seconds 3\nclick FacebookButton\nseconds 5\nclick _closeButton\nseconds 1";
     private const string StartLevelOne = "click TkChooseLevel-0\nseconds 1\nclick _startButton\nseconds 5";
 
     [Fact]
@@ -62,57 +63,66 @@ public class SocialTests
     [Fact]
     public void FriendGiftsAreAcceptedAndRequestsAnswered()
     {
-        using (GameSession game = new GameSession())
+        string me = "fb" + Guid.NewGuid().ToString("N");
+        using (GameSession game = FacebookBoot(me, "friend1"))
         {
-            game.Run("seconds 3");
-            FacebookSession();
-            string me = SystemInfo.deviceUniqueIdentifier;
             Server("appRequest", "player_id=friend1&m_type=Send&friendsIds=" + me + "&data=Send:Life");
             Server("appRequest", "player_id=friend1&m_type=Request&friendsIds=" + me + "&data=Request:Life");
-            // One life spent on level 1 (a move made, so leaving keeps it spent), then back on the map.
-            game.Run(Login + "\n" + StartLevelOne);
-            game.Run(FindSwap(game.Run("show")) + "\nseconds 4\nclick _exitButton\nseconds 6");
+            game.Run(FacebookLogin);
+            GameManager.Instance().EnergySystem.RemoveEnergy(1);
             string mail = game.Run("click _mailButton\nseconds 1\nshow");
-            Assert.Contains("_livesLabel: 4", mail);
-            Assert.Contains("msg: Someone sent you a life", mail);
-            Assert.Contains("msg: Someone asks you for a life", mail);
+            Assert.Contains("msg: friend1 sent you a life", mail);
+            Assert.Contains("msg: friend1 asks you for a life", mail);
             string done = game.Run("click MessageComponent_0/yesButton\nseconds 1\nclick MessageComponent_1/yesButton\nseconds 1\nshow");
             Assert.Contains("_livesLabel: 5", done);
-            Assert.DoesNotContain("msg: Someone", done);
+            Assert.DoesNotContain("msg: friend1", done);
             Assert.Equal("{\"data\":[]}", Server("checkRequest", "player_id=" + me));
             Assert.Contains("\"player_id\":\"" + me + "\",\"m_type\":\"Send\",\"data\":\"Send:Life\"", Server("checkRequest", "player_id=friend1"));
         }
     }
 
     [Fact]
-    public void LevelLeaderboardShowsTheServersRanking()
+    public void AGiftTakenMeanwhileOnAnotherDeviceGivesNoLife()
     {
-        using (GameSession game = new GameSession())
+        string me = "fb" + Guid.NewGuid().ToString("N");
+        using (GameSession game = FacebookBoot(me, "friend1"))
         {
-            game.Run("seconds 3");
-            FacebookSession();
-            game.Run(Login);
-            Server("level", "uuid=" + SystemInfo.deviceUniqueIdentifier + "&level=1&star=2&score=1500");
+            Server("appRequest", "player_id=friend1&m_type=Send&friendsIds=" + me + "&data=Send:Life");
+            game.Run(FacebookLogin);
+            GameManager.Instance().EnergySystem.RemoveEnergy(1);
+            Assert.Contains("msg: friend1 sent you a life", game.Run("click _mailButton\nseconds 1\nshow"));
+            // The player's other device accepts the same gift first: the server deletes it.
+            Server("deleteRequest", "m_ids=" + Regex.Match(Server("checkRequest", "player_id=" + me), "\"id\":\"(\\d+)\"").Groups[1].Value);
+            game.Run("click MessageComponent_0/yesButton\nseconds 1");
+            Assert.Equal(4, GameManager.Instance().EnergySystem.GetCurrentEnergyCount());
+        }
+    }
+
+    [Fact]
+    public void LevelLeaderboardRanksThePlayerAmongFriends()
+    {
+        string me = "fb" + Guid.NewGuid().ToString("N"), bob = "fb" + Guid.NewGuid().ToString("N");
+        using (GameSession game = FacebookBoot(me, bob))
+        {
+            Server("login", "uuid=bob-phone&openid=" + bob + "&nickname=" + bob);
+            Server("level", "openid=" + bob + "&level=1&star=3&score=2500");
+            game.Run(FacebookLogin);
+            Server("level", "openid=" + me + "&level=1&star=2&score=1500");
             string board = game.Run("click TkChooseLevel-0\nseconds 2\nshow");
-            Assert.Contains("_rankLabel: 1\n  _scoreLabel: 1500", board);
+            Assert.Contains("_rankLabel: 1\n  _nameLabel: " + bob + "\n  _scoreLabel: 2500", board);
+            Assert.Contains("_rankLabel: 2\n  _nameLabel: " + me + "\n  _scoreLabel: 1500", board);
         }
     }
 
     [Fact]
     public void FriendsProgressPutsThemOnTheMap()
     {
-        using (GameSession game = new GameSession())
+        string me = "fb" + Guid.NewGuid().ToString("N"), anna = "fb" + Guid.NewGuid().ToString("N");
+        using (GameSession game = FacebookBoot(me, anna + ",nobody"))
         {
-            Server("login", "uuid=anna-phone&openid=anna&nickname=Anna");
-            Server("level", "openid=anna&level=3&star=2&score=2500");
-            game.Run(Login);
-            // BackGroundControl asks only for the ids a Facebook platform lists; the one here lists none.
-            Object.FindObjectOfType<ConnectionManager>().SentFriendProgressRequest(new Dictionary<string, string> { { "f_openids", "anna,nobody" } });
-            game.Run("seconds 1");
-            PlayerPosParent at4 = Array.Find(Object.FindObjectsOfType<PlayerPosParent>(), p => p.levelID == "4");
-            Assert.NotNull(at4);
-            Assert.Equal("anna", at4.infoList[0].playerID);
-            Assert.Equal("2", at4.infoList[0].starCountLabel.text);
+            Server("login", "uuid=anna-phone&openid=" + anna + "&nickname=Anna");
+            Server("level", "openid=" + anna + "&level=3&star=2&score=2500");
+            Assert.Contains("map player " + anna + " at level 4, stars 2", game.Run(FacebookLogin + "\nshow"));
         }
     }
 
@@ -286,12 +296,24 @@ public class SocialTests
     }
 
     /// <summary>
-    /// The state a Facebook login leaves: FacebookSocialPlatform is empty in the code, so no login
-    /// through it ever completes.
+    /// A boot with the Facebook app on the device (GAME_FACEBOOK), whose sign-in answers the user with
+    /// those friends (GAME_FACEBOOK_USER, GAME_FACEBOOK_FRIENDS; the next session clears them).
     /// </summary>
-    private static void FacebookSession()
+    private static GameSession FacebookBoot(string user, string friends)
     {
-        Object.FindObjectOfType<ConnectionManager>().connectFacebookSuc = true;
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK", "1");
+        GameSession game;
+        try
+        {
+            game = new GameSession();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_FACEBOOK", null);
+        }
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", user);
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_FRIENDS", friends);
+        return game;
     }
 
     /// <summary>The saved PlayerInfo file of the guest account (the device id).</summary>
