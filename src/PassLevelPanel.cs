@@ -10,10 +10,14 @@ public class PassLevelPanel : GameBasePanel
     public override void Open(WindowInfo info)
     {
         base.Open(info);
-        PanelController.HidePanel(UIPanelEnum.PassLevelPanel);
-
         WindowInfo mapInfo = new WindowInfo();
         mapInfo.parentPanel = UIPanelEnum.PassLevelPanel;
         PanelController.DisplayPanel(UIPanelEnum.MapPanel, mapInfo);
+
+        // PanelController keeps this panel only once its first Open is done: it closes a frame later.
+        ScheduledTaskManager.main.WaitForFrame(1).Then(() =>
+        {
+            PanelController.HidePanel(UIPanelEnum.PassLevelPanel);
+        });
     }
 }
