@@ -248,7 +248,7 @@ public class AccountTests
     }
 
     /// <summary>A boot with the device's Facebook app and the build's billing channel set (host settings GAME_FACEBOOK, GAME_CHANNEL).</summary>
-    private static GameSession Boot(string dataDir, bool facebook = false, string channel = null)
+    internal static GameSession Boot(string dataDir, bool facebook = false, string channel = null)
     {
         Environment.SetEnvironmentVariable("GAME_FACEBOOK", facebook ? "1" : null);
         Environment.SetEnvironmentVariable("GAME_CHANNEL", channel);

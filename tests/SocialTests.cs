@@ -301,16 +301,7 @@ public class SocialTests
     /// </summary>
     private static GameSession FacebookBoot(string user, string friends)
     {
-        Environment.SetEnvironmentVariable("GAME_FACEBOOK", "1");
-        GameSession game;
-        try
-        {
-            game = new GameSession();
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_FACEBOOK", null);
-        }
+        GameSession game = AccountTests.Boot(null, facebook: true);
         Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", user);
         Environment.SetEnvironmentVariable("GAME_FACEBOOK_FRIENDS", friends);
         return game;
