@@ -18,16 +18,17 @@ public sealed class GameSession : IDisposable
     public readonly HostGame Host;
     public readonly string DataDir;
 
-    /// <param name="beforeBoot">Runs after the statics are reset, before the boot (a test's own answer set into the game).</param>
     /// <param name="testLevels">True: the levels are the tests' own layouts (tests/Levels), not the game's.</param>
-    public GameSession(bool online = true, string dataDir = null, Action beforeBoot = null, bool testLevels = false)
+    public GameSession(bool online = true, string dataDir = null, bool testLevels = false)
     {
         DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + ServerPort() : "http://127.0.0.1:9");
+        // The Facebook app's user and friends: set by a test for its own session only.
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", null);
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_FRIENDS", null);
         ResetStatics();
-        if (beforeBoot != null) beforeBoot();
         Host = new HostGame(testLevels ? Path.Combine(AppContext.BaseDirectory, "TestLevels") : null);
         Host.RealTime = false;
         Host.Boot();
