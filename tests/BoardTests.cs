@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// G1-G5 on the layouts of levels 1-3 (host/Levels): a level starts full with a move and no line, swaps clear and
+/// G1-G5 on the layouts of levels 1 and 2 (host/Levels) and the dead board of tests/Levels/Lv_003: a level starts full with a move and no line, swaps clear and
 /// refill, specials are made and fire, two stripes combine, a dead board shuffles and hints; then the matcher's rules
 /// on level 1 with painted colours (6, Water, is a colour its spawners never make).
 /// </summary>
@@ -17,10 +17,10 @@ public class BoardTests
         get { return Object.FindObjectOfType<TileGameManager>(); }
     }
 
-    /// <summary>A guest on the map (every level open for levels past 1), then Play on level n; seconds to wait after.</summary>
-    private static GameSession Open(int n, int seconds = 7)
+    /// <summary>A guest on the map (every level open for levels past 1), then Play on level n (testLevels: the layout in tests/Levels); seconds to wait after.</summary>
+    private static GameSession Open(int n, int seconds = 7, bool testLevels = false)
     {
-        GameSession game = new GameSession();
+        GameSession game = new GameSession(testLevels: testLevels);
         Manager.openAllLevels = n > 1;
         game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\nclick TkChooseLevel-" + (n - 1)
             + "\nseconds 1\nclick _startButton\nseconds " + seconds);
@@ -171,7 +171,7 @@ public class BoardTests
     [Fact]
     public void G5_DeadBoardShufflesIntoAMoveAndTheHintFollows()
     {
-        using (GameSession game = Open(3))
+        using (GameSession game = Open(3, testLevels: true))
         {
             int shuffles = 0;
             Manager.OnShowNoMatchedEvent += () => shuffles++;

@@ -6,23 +6,23 @@ using Xunit;
 
 /// <summary>
 /// G6-G9: blockers, special tiles, the end of a level and in-game items, played on the layouts of
-/// levels 5, 6, 8, 10, 12 and 13 (host/Levels); then the goal and star rules.
+/// levels 5, 6, 8, 10, 12 and 13 (host/Levels; the level lost in its one move: tests/Levels/Lv_013); then the goal and star rules.
 /// </summary>
 public class GoalTests
 {
     /// <summary>
     /// A guest profile made by a first start, then a second start with every level open (the game's own switch), at level n;
-    /// the commands given run on the map and on the level's panel before Play.
+    /// the commands given run on the map and on the level's panel before Play; testLevels: the tests' own layouts (tests/Levels).
     /// </summary>
-    private static GameSession OpenLevel(int n, string onMap = "", string onPanel = "")
+    private static GameSession OpenLevel(int n, string onMap = "", string onPanel = "", bool testLevels = false)
     {
         string dir;
-        using (GameSession first = new GameSession(online: false))
+        using (GameSession first = new GameSession(online: false, testLevels: testLevels))
         {
             first.Run("seconds 10\nclick GuestButton\nseconds 5");
             dir = first.DataDir;
         }
-        GameSession game = new GameSession(online: false, dataDir: dir);
+        GameSession game = new GameSession(online: false, dataDir: dir, testLevels: testLevels);
         Object.FindObjectOfType<TileGameManager>().openAllLevels = true;
         game.Run("seconds 10\nclick GuestButton\nseconds 5\n" + onMap + "click TkChooseLevel-" + (n - 1) + "\nseconds 1\n" + onPanel + "click _startButton\nseconds 7");
         return game;
@@ -115,7 +115,7 @@ public class GoalTests
     [Fact]
     public void G8_OutOfMovesOffersFiveMoreMovesThenTheLosePanel()
     {
-        using (GameSession game = OpenLevel(13))
+        using (GameSession game = OpenLevel(13, testLevels: true))
         {
             Assert.Contains("panel SureUsePanel", game.Run("drag 3 4 Up\nseconds 4\nshow"));
             string lost = game.Run("click _closeButton\nseconds 2\nshow");
@@ -127,7 +127,7 @@ public class GoalTests
     [Fact]
     public void G8_TakingTheFiveMoreMovesOfferPlaysOn()
     {
-        using (GameSession game = OpenLevel(13))
+        using (GameSession game = OpenLevel(13, testLevels: true))
         {
             game.Run("drag 3 4 Up\nseconds 4");
             string on = game.Run("click _yesButton\nseconds 2\nshow");
