@@ -122,6 +122,10 @@ public class TileBaseState {
         tile.isBookedForSlide = false;
         tile.convertedByFive = false;
         tile.doubleSpecialType = DoubleSpecialEnum.None;
+        // A tile greyed by an evil eye holds its cell as an obstacle: the cell is freed with it.
+        if (tile.isBlocked && tile.GetCurrentContainer() != null) {
+            tile.GetCurrentContainer().isObstacle = false;
+        }
         tile.isBlocked = false;
         // Colour star and quick sand tiles keep their type through pooling; every other type goes
         // back to Normal.

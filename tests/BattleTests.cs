@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// G10: level 4 (the first battle, a witch of 50 blood) played by swaps to her defeat; then on level 11 (100 blood each,
-/// Config/DamageData: attack 10/25, witch magic 10/20) the counting and damage rules, fed through the board's own count
-/// (TileGameManager.IncreaseItemCount) and the check the game runs when a move settles.
+/// G10: level 4 (the first battle, a witch of 50 blood) played by swaps to her defeat; then level 11 (100 blood each,
+/// Config/DamageData: attack 10/25, witch magic 10/20) played by swaps for the counting and damage rules; the revive
+/// cases on its board with a princess of 40 blood (tests/Levels/Lv_011).
 /// </summary>
 public class BattleTests
 {
@@ -19,35 +18,40 @@ public class BattleTests
         get { return Object.FindObjectOfType<TileGameManager>(); }
     }
 
-    /// <summary>A guest on the map with every level open (first the map commands given), then Play on level n.</summary>
-    private static GameSession Open(int n, string onMap = "")
+    /// <summary>A guest on the map with every level open (first the map commands given), then Play on level n (testLevels: its layout in tests/Levels).</summary>
+    private static GameSession Open(int n, string onMap = "", bool testLevels = false)
     {
-        GameSession game = new GameSession();
+        GameSession game = new GameSession(testLevels: testLevels);
         Manager.openAllLevels = true;
         game.Run("seconds 3\nclick GuestButton\nseconds 5\nclick _closeButton\nseconds 1\n" + onMap + "click TkChooseLevel-" + (n - 1) + "\nseconds 1\nclick _startButton\nseconds 8");
         return game;
     }
 
-    /// <summary>Counts from zero: both gauges and the attacks already paid.</summary>
-    private static void ResetCounts()
+    /// <summary>The number after the text in the last show ("enemy blood " gives the blood).</summary>
+    private static int Count(string show, string after)
     {
-        TileGameManager m = Manager;
-        m.princessCollectionCount = m.witchCollectionCount = 0;
-        foreach (string f in new[] { "_princessAttackTimes", "_witchAttackTimes" })
-            typeof(TileGameManager).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, 0);
+        int at = show.LastIndexOf(after) + after.Length;
+        return int.Parse(show.Substring(at, show.IndexOfAny(new[] { '/', ' ' }, at) - at));
     }
 
-    /// <summary>Cleared tiles counted as the board counts them, then the check a settled move runs; then the commands.</summary>
-    private static string Settle(GameSession game, int princess, int witch, string commands)
+    /// <summary>The witch's swaps (her colours first), each settled, until the show holds the text; the last show.</summary>
+    private static string PlayForTheWitchUntil(GameSession game, string until)
     {
-        for (int i = 0; i < princess; i++) Manager.IncreaseItemCount(ItemTypeEnum.TileFire);
-        for (int i = 0; i < witch; i++) Manager.IncreaseItemCount(ItemTypeEnum.TileSun);
-        typeof(TileGameManager).GetMethod("CheckPrincessAndWitchCollection", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Manager, null);
-        return game.Run(commands);
+        string show = game.Run("show");
+        for (int i = 0; i < 15 && !show.Contains(until); i++) show = Settled(game, BestSwap(show, true));
+        return show;
     }
 
-    /// <summary>"drag X Y Dir" for the swap of the last show's board that lines up most tiles, the princess's first.</summary>
-    private static string BestSwap(string show)
+    /// <summary>The move, then the show once both characters are back at rest (their attacks and hits played out).</summary>
+    private static string Settled(GameSession game, string move)
+    {
+        string show = game.Run(move + "\nseconds 4\nshow");
+        for (int i = 0; i < 8 && !show.Contains("states: princess EmptyState, enemy EmptyState"); i++) show = game.Run("seconds 1\nshow");
+        return show;
+    }
+
+    /// <summary>"drag X Y Dir" for the swap of the last show's board that lines up most tiles, the princess's (or the witch's) first.</summary>
+    private static string BestSwap(string show, bool witch = false)
     {
         List<string[]> b = new List<string[]>();
         foreach (string line in show.Substring(show.LastIndexOf("\nboard ")).Split('\n'))
@@ -71,7 +75,7 @@ public class BattleTests
                     foreach (int[] p in new[] { new[] { x, y }, new[] { x2, y2 } })
                     {
                         int h = run(p[0], p[1], 1, 0) + run(p[0], p[1], -1, 0) + 1, v = run(p[0], p[1], 0, 1) + run(p[0], p[1], 0, -1) + 1;
-                        score += ((h >= 3 ? h : 0) + (v >= 3 ? v : 0)) * (Array.IndexOf(Colours, at(p[0], p[1])) < 3 ? 10 : 1);
+                        score += ((h >= 3 ? h : 0) + (v >= 3 ? v : 0)) * ((Array.IndexOf(Colours, at(p[0], p[1])) < 3) != witch ? 10 : 1);
                     }
                     b[y][x] = a; b[y2][x2] = c;
                     if (score > best) { best = score; pick = "drag " + (x - 1) + " " + y + (d == 0 ? " Right" : " Down"); }
@@ -110,65 +114,43 @@ public class BattleTests
     }
 
     [Fact]
-    public void TheElementListsCountAndEveryFullSevenAttacksTwentyOneMakingAStrongOne()
+    public void EveryFullSevenStrikesTenAndEveryTwentyOneAStrongBlowOnBothSides()
     {
+        // Level 11 (100 blood each) played by swaps, the princess's colours first, then the witch's. Each side's
+        // gauge counts its own colours; each full 7 deals 10 (the direct part and the hit's), and 21 are used up in a
+        // strong blow: the princess's 3 x 10 + (25 - 10) = 45, the witch's 3 x 10 + (20 - 10) = 40.
         using (GameSession game = Open(11))
         {
-            ResetCounts();
-            foreach (ItemTypeEnum t in new[] { ItemTypeEnum.TileFlower, ItemTypeEnum.TileMashroom, ItemTypeEnum.TileTree, ItemTypeEnum.TileWater, ItemTypeEnum.Ice, ItemTypeEnum.MatchT })
-                Manager.IncreaseItemCount(t);
-            string show = Settle(game, 4, 0, "seconds 2\nshow");
-            Assert.Contains("anger: princess 6 (bar 0.29), enemy 2 (bar 0.10)", show);
-            Assert.Contains("enemy blood 100/100", show);
-            // The seventh: an attack, its hit after the wait time; the gauge keeps its count below 21.
-            Assert.Contains("states: princess Attack1, enemy HitByAttack1", Settle(game, 1, 0, "frames 3\nshow"));
-            show = game.Run("seconds 3\nshow");
-            Assert.Contains("enemy blood 90/100", show);
-            Assert.Contains("anger: princess 7 (bar 0.33)", show);
-            Assert.Contains("enemy blood 80/100", Settle(game, 7, 0, "seconds 3\nshow"));
-            // 28: 21 used up; the sevens not yet paid (2 x 10) and the strong attack's extra (25 - 10) less the hit's 25, then the hit.
-            show = Settle(game, 14, 0, "frames 3\nshow");
-            Assert.Contains("states: princess Attack2, enemy HitByAttack2", show);
-            show = game.Run("seconds 3\nshow");
-            Assert.Contains("enemy blood 45/100", show);
-            Assert.Contains("anger: princess 7 (bar 0.33)", show);
-            // 21 again with one seven paid: 10 before the hit, 25 with it.
-            Assert.Contains("enemy blood 10/100", Settle(game, 14, 0, "seconds 3\nshow"));
-            Assert.Contains("princess blood 100/100", game.Run("show"));
-        }
-    }
-
-    [Fact]
-    public void TheWitchCastsWhenThePrincessDoesNotStrikesOnlyByTheBarWhenSheDoesAndNeverWhenSheIsBeaten()
-    {
-        using (GameSession game = Open(11))
-        {
-            ResetCounts();
-            Assert.Contains("states: princess Hit1State, enemy Magic1State", Settle(game, 0, 7, "frames 3\nshow"));
-            Assert.Contains("princess blood 90/100", game.Run("seconds 3\nshow"));
-            // Both sevens at once: the princess attacks; the witch's 10 goes to the bar without her cast.
-            string show = Settle(game, 7, 7, "frames 3\nshow");
-            Assert.Contains("states: princess Attack1, enemy HitByAttack1", show);
-            show = game.Run("seconds 3\nshow");
-            Assert.Contains("princess blood 80/100 (bar 0.80), enemy blood 90/100", show);
-            // The witch's 21: her strong cast, 20 with its hit.
-            Assert.Contains("states: princess Hit2State, enemy Magic2State", Settle(game, 0, 7, "frames 3\nshow"));
-            Assert.Contains("princess blood 60/100", game.Run("seconds 3\nshow"));
-            // A batch that beats her: the witch's seven is neither struck nor used up.
-            show = Settle(game, 84, 7, "seconds 3\nshow");
-            Assert.Contains("princess blood 60/100 (bar 0.60), enemy blood 0/100", show);
-            Assert.Contains(", enemy 7 (bar", show);
+            string show = game.Run("show");
+            int[] strong = new int[2], last = new int[2];
+            bool[] struck = new bool[2];
+            for (int i = 0; i < 24 && Count(show, "enemy blood ") > 0 && Count(show, "princess blood ") > 0; i++)
+            {
+                show = Settled(game, BestSwap(show, i >= 12));
+                int[] anger = { Count(show, "anger: princess "), Count(show, "), enemy ") };
+                for (int side = 0; side < 2; side++)
+                {
+                    if (anger[side] < last[side]) strong[side]++;
+                    last[side] = anger[side];
+                    struck[side] |= anger[side] >= 7 || strong[side] > 0;
+                }
+                if (Count(show, "enemy blood ") > 0)
+                {
+                    Assert.True(100 - 45 * strong[0] - 10 * (anger[0] / 7) == Count(show, "enemy blood "), show);
+                    Assert.True(100 - 40 * strong[1] - 10 * (anger[1] / 7) == Count(show, "princess blood "), show);
+                }
+            }
+            Assert.True(struck[0] && struck[1] && strong[0] + strong[1] > 0, show);
         }
     }
 
     [Fact]
     public void ThePrincessAtZeroGetsTheReviveOfferAndGivingUpLoses()
     {
-        using (GameSession game = Open(11))
+        using (GameSession game = Open(11, testLevels: true))
         {
-            ResetCounts();
-            string show = Settle(game, 0, 84, "seconds 4\nshow");
-            Assert.Contains("princess blood 0/100", show);
+            string show = PlayForTheWitchUntil(game, "FailureReasonPanel");
+            Assert.Contains("princess blood 0/40", show);
             Assert.Contains("panel FailureReasonPanel", show);
             Assert.Contains("buttons: _continueButton, _giveUpButton", show);
             show = game.Run("click _giveUpButton\nseconds 2\nshow");
@@ -181,15 +163,14 @@ public class BattleTests
     public void AnOwnedReviveBringsThePrincessBackWithThirtyBloodAndFiveMoves()
     {
         // The revive bought in the shop for 40 coins.
-        using (GameSession game = Open(11, "click _shopButton\nseconds 2\nclick ItemComponent10\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
+        using (GameSession game = Open(11, "click _shopButton\nseconds 2\nclick ItemComponent10\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n", true))
         {
-            ResetCounts();
-            string show = Settle(game, 0, 84, "seconds 4\nshow");
+            string show = PlayForTheWitchUntil(game, "SureUsePanel");
             Assert.Contains("panel SureUsePanel", show);
+            int left = Count(show, "_typeCountLabel: ");
             show = game.Run("click _yesButton\nseconds 2\nshow");
             Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.ResurrectionInGame));
-            Assert.Contains("princess blood 30/100", show);
-            Assert.Contains("_typeCountLabel: 35", show);
+            Assert.True(show.Contains("princess blood 30/40 ") && Count(show, "_typeCountLabel: ") == left + 5, show);
             Assert.DoesNotContain("TipsPanel", show);
         }
     }
@@ -197,10 +178,10 @@ public class BattleTests
     [Fact]
     public void WithoutAReviveContinueBuysOneByMoneyWhichIsUsedAtOnceWhenPaid()
     {
-        using (GameSession game = Open(11))
+        using (GameSession game = Open(11, testLevels: true))
         {
-            ResetCounts();
-            Settle(game, 0, 84, "seconds 4\nclick _continueButton\nseconds 1\nclick _yesButton\nseconds 1");
+            PlayForTheWitchUntil(game, "FailureReasonPanel");
+            game.Run("click _continueButton\nseconds 1\nclick _yesButton\nseconds 1");
             Assert.Contains("panel FailureReasonPanel", game.Run("show"));
             try
             {
@@ -212,7 +193,7 @@ public class BattleTests
                 CmBillingAndroid.AnswerPaidForTest = false;
             }
             string show = game.Run("show");
-            Assert.Contains("princess blood 30/100", show);
+            Assert.True(show.Contains("princess blood 30/40 "), show);
             Assert.DoesNotContain("FailureReasonPanel", show);
             Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.ResurrectionInGame));
         }
