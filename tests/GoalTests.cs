@@ -65,8 +65,13 @@ public class GoalTests
             // Ice left: 3 - (ice + heavy ice turned to ice); stone left: 5 - (stone cracked + cracked removed + rock hit).
             Assert.Contains("_collLabel: 1", after);
             Assert.Contains("_collLabel: 2", after);
-            // The evil eye greys its neighbours after an odd move.
+            // The evil eye greys its neighbours after an odd move; greyed tiles that a stripe clears (the horizontal stick on
+            // row 4, then the hammer on it) free their cells, which refill.
             Assert.EndsWith("(grey)", Row(after, 5)[4]);
+            string cleared = game.Run("click LevelItemComponent-2\nframes 3\nclick useButton\nframes 10\ntap 3 4\nframes 3\nclick _horizatolButton\nseconds 2\n"
+                + "click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 3 4\nseconds 4\nshow");
+            Assert.DoesNotContain("(grey)", Row(cleared, 4)[5]);
+            Assert.DoesNotContain(".", Enumerable.Range(0, 6).SelectMany(y => Row(cleared, y)));
         }
     }
 
