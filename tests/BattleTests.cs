@@ -99,12 +99,12 @@ public class BattleTests
             for (int i = 0; i < 30 && !show.Contains("states: princess VictoryState, enemy LoseState"); i++)
             {
                 show = game.Run(BestSwap(show) + "\nframes 60\nshow");
-                int at = show.IndexOf("enemy blood ") + 12, blood = int.Parse(show.Substring(at, show.IndexOf('/', at) - at));
+                int blood = Count(show, "enemy blood ");
                 if (blood > 0 && blood < 50 && !attacked)
                 {
                     attacked = true;
-                    string count = show.Substring(show.IndexOf("anger: princess ") + 16).Split(' ')[0];
-                    Assert.Contains("anger: princess " + count + " (bar " + (int.Parse(count) / 21f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")", show);
+                    int count = Count(show, "anger: princess ");
+                    Assert.Contains("anger: princess " + count + " (bar " + (count / 21f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")", show);
                 }
             }
             Assert.True(attacked, show);
