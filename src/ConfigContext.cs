@@ -95,6 +95,7 @@ public class ConfigContext
         if (TileGameManager.Instance != null)
         {
             TileGameManager.Instance.levelCount = levels.Length;
+            TileGameManager.Instance.idCount = levels.Length;
         }
         // The path section index starts at 0 and moves on after each level that ends a section.
         int index = 0;

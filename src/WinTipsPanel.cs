@@ -54,7 +54,15 @@ public class WinTipsPanel : GameBasePanel
         }
         else
         {
-            TileGameManager.Instance.isBackFromGame = true;
+            // Leaving the last level's panel is a new start on the map, which shows the clearance.
+            if (string.IsNullOrEmpty(nextID))
+            {
+                TileGameManager.Instance.isNewStart = true;
+            }
+            else
+            {
+                TileGameManager.Instance.isBackFromGame = true;
+            }
             Loader.LoadScene("UITest");
         }
     }

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// G10: level 4 (the first battle, a witch of 50 blood) played by swaps to her defeat; then level 11 (100 blood each,
 /// Config/DamageData: attack 10/25, witch magic 10/20) played by swaps for the counting and damage rules; the revive
-/// cases on its board with a princess of 40 blood (tests/Levels/Lv_011).
+/// cases on its board with a princess of 40 blood (tests/Levels/Lv_011); level 15, the last, won to the clearance.
 /// </summary>
 public class BattleTests
 {
@@ -196,6 +196,19 @@ public class BattleTests
             Assert.True(show.Contains("princess blood 30/40 "), show);
             Assert.DoesNotContain("FailureReasonPanel", show);
             Assert.Equal(0, GameManager.Instance().ItemSystem.GetItemCount(ItemType.ResurrectionInGame));
+        }
+    }
+
+    [Fact]
+    public void WinningTheLastLevelShowsTheClearanceBackOnTheMap()
+    {
+        using (GameSession game = Open(15))
+        {
+            string show = game.Run("show");
+            for (int i = 0; i < 40 && !show.Contains("panel WinTipsPanel"); i++) show = game.Run(BestSwap(show) + "\nseconds 3\nshow");
+            Assert.Contains("panel WinTipsPanel", show);
+            Assert.Contains("panel ClearancePanel", game.Run("click _nextButton\nseconds 3\nshow"));
+            Assert.DoesNotContain("ClearancePanel", game.Run("click _closeButton\nseconds 2\nshow"));
         }
     }
 }
