@@ -817,7 +817,7 @@ public class Tile : TileBehaviour
 			foreach(RaycastHit2D hit in hits)
 			{
 				TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
-				Tile tile = container.GetCurrentTile();
+				Tile tile = container.GetCurrentMatchableTile();
 				if(tile == null || container.containerState == TileContainerStateEnum.Unfilled
 				   || tile.tileElementType != _tileElementType || tile.isBlocked || tileType == TileTypeEnum.SpiderWeb ||tileElementType == TileElementEnum.None)
 				{
@@ -852,7 +852,7 @@ public class Tile : TileBehaviour
 			foreach(RaycastHit2D hit in hitsOne)
 			{
 				TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
-				Tile tile = container.GetCurrentTile();
+				Tile tile = container.GetCurrentMatchableTile();
 				if(tile == null || container.containerState == TileContainerStateEnum.Unfilled
 				   || tile.tileElementType != _tileElementType || tileType == TileTypeEnum.SpiderWeb || tile.isBlocked || tileElementType == TileElementEnum.None)
 				{
@@ -870,7 +870,7 @@ public class Tile : TileBehaviour
 			foreach(RaycastHit2D hit in hitsTwo)
 			{
 				TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
-				Tile tile = container.GetCurrentTile();
+				Tile tile = container.GetCurrentMatchableTile();
 				if(tile == null || container.containerState == TileContainerStateEnum.Unfilled
 				   || tile.tileElementType != _tileElementType || tileType == TileTypeEnum.SpiderWeb || tile.isBlocked || tileElementType == TileElementEnum.None)
 				{

@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// G1-G5 on the layouts of levels 1 and 2 (host/Levels) and the dead board of tests/Levels/Lv_003: a level starts full with a move and no line, swaps clear and
+/// G1-G5 on the layouts of levels 1 and 2 (host/Levels) and the dead boards of tests/Levels/Lv_002 and Lv_003: a level starts full with a move and no line, swaps clear and
 /// refill, specials are made and fire, two stripes combine, a dead board shuffles and hints; then the matcher's rules
 /// on level 1 with painted colours (6, Water, is a colour its spawners never make).
 /// </summary>
@@ -190,6 +190,21 @@ public class BoardTests
             Assert.NotEmpty(Swaps(Board(shuffled), true));
             Assert.False(HasLine(Board(shuffled)));
             Assert.DoesNotContain("hint:", shuffled);
+            Assert.Contains("hint: ", game.Run("seconds 6\nshow"));
+        }
+    }
+
+    [Fact]
+    public void G5_ALineOnlyADoubleObstacleWouldCompleteIsNoMoveSoTheBoardShuffles()
+    {
+        // tests/Levels/Lv_002: after its one move, the only line a hint could offer runs through a double obstacle.
+        using (GameSession game = Open(2, testLevels: true))
+        {
+            int shuffles = 0;
+            Manager.OnShowNoMatchedEvent += () => shuffles++;
+            string shuffled = game.Run("drag 1 1 Up\nseconds 4\nshow");
+            Assert.Equal(1, shuffles);
+            Assert.NotEmpty(Swaps(Board(shuffled), true));
             Assert.Contains("hint: ", game.Run("seconds 6\nshow"));
         }
     }
