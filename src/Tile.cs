@@ -539,9 +539,9 @@ public class Tile : TileBehaviour
 		{
 			return local;
 		}
-		// Sand, spider web, item, spawner, caged, obstacle, blocked and colourless pieces never
+		// Sand, spider web, item, spawner, double obstacle, caged, obstacle, blocked and colourless pieces never
 		// take part in potential matches.
-		if(tileType == TileTypeEnum.SpiderWeb || tileType == TileTypeEnum.Item || tileType == TileTypeEnum.QuickSand || tileType ==TileTypeEnum.Spawner||
+		if(tileType == TileTypeEnum.SpiderWeb || tileType == TileTypeEnum.Item || tileType == TileTypeEnum.QuickSand || tileType ==TileTypeEnum.Spawner|| tileType == TileTypeEnum.DoubleObstacle ||
 		   GetCurrentContainer().isCaged || GetCurrentContainer().isObstacle || isBlocked || tileElementType == TileElementEnum.None){
 			return local;
 		}

@@ -197,7 +197,7 @@ public class BoardTests
     [Fact]
     public void G5_ALineOnlyADoubleObstacleWouldCompleteIsNoMoveSoTheBoardShuffles()
     {
-        // tests/Levels/Lv_002: after its one move, the only line a hint could offer runs through a double obstacle.
+        // tests/Levels/Lv_002: after its one move, the only lines a hint could offer take a double obstacle as partner or as mover.
         using (GameSession game = Open(2, testLevels: true))
         {
             int shuffles = 0;
