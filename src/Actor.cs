@@ -18,7 +18,7 @@ public class Actor : MonoBehaviour {
     /// <summary>
     /// The first reset comes on the first frame, because time starts at 0.
     /// </summary>
-    protected float randomTime = UnityEngine.Random.Range(5, 13);
+    protected float randomTime;
     protected int _randomState = 0;
     protected Transform root;
     public Animator animator;

@@ -24,6 +24,7 @@ public class Princess : Actor
         animator = GetComponent<Animator>();
 
         time = 5f;
+        randomTime = Random.Range(5, 13);
         
         // Install second animation layer;
         if (animator.layerCount >= 2)

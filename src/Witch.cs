@@ -18,6 +18,7 @@ public class Witch : Actor
         }
         _randomState = 0;
         time = 5;
+        randomTime = UnityEngine.Random.Range(5, 13);
         // Thrown items queue here until Play() drains them.
         itemTypeSequence = new Queue<ItemTypeEnum>();
     }

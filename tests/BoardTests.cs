@@ -156,11 +156,11 @@ public class BoardTests
         {
             Dictionary<ItemTypeEnum, int> counts = Counts();
             string before = game.Run("drag 2 0 Down\nseconds 4\ndrag 6 7 Up\nseconds 4\ndrag 1 5 Right\nseconds 4\ndrag 4 5 Left\nseconds 4\nshow");
-            Assert.Contains("moves used 4, score 1260", before);
+            Assert.Contains("moves used 4, score 1380", before);
             string after = game.Run("drag 2 6 Right\nseconds 6\nshow");
             Assert.Contains("moves used 5", after);
             // The combo's 400 (destroyTwoSpecial), each tile its lanes clear, the T's ring and the refills' lines.
-            Assert.Equal(3040, Score(after));
+            Assert.Equal(3160, Score(after));
             Assert.DoesNotContain("HorizontalSpecial", after);
             // The T on the stripes' row is hit and fires too.
             Assert.DoesNotContain("MashroomTSpecial", after);

@@ -111,10 +111,10 @@ public class GoalTests
             Assert.Contains("_levelLabel: Level 8", won);
             Assert.Contains("AwardLabel: Award time!", award);
             Assert.DoesNotContain("Award time", won);
-            // Award time: the 4 moves left became line specials and fired, 160 + 1200 points, 2 stars (60, 1000, 3000).
-            Assert.Contains("_scoreLabel: 1360", won);
+            // Award time: the 4 moves left became line specials and fired, 160 + 1860 points, 2 stars (60, 1000, 3000).
+            Assert.Contains("_scoreLabel: 2020", won);
             string record = Record(game, "008");
-            Assert.True(record.Contains("\"passed\": \"1\"") && record.Contains("\"star\": \"2\"") && record.Contains("\"highScore\": \"1360\""), record);
+            Assert.True(record.Contains("\"passed\": \"1\"") && record.Contains("\"star\": \"2\"") && record.Contains("\"highScore\": \"2020\""), record);
             Assert.Contains("\"locked\": \"0\"", Record(game, "009"));
             // The level cost one life, the win gives it back.
             string map = game.Run("click _closeButton\nseconds 5\nshow"); Assert.True(map.Contains("_livesLabel: 5"), map);
