@@ -92,7 +92,7 @@ public class AdvShower : MonoBehaviour {
             // once across scenes.
             if (GameConfigManager.Instance.admobIntertstitial == null)
             {
-				admob = new AdvAdMob(admobAndroidInterstitialKey, 0);
+				admob = new AdvAdMob(Application.platform == RuntimePlatform.IPhonePlayer ? admobIOSInterstitialKey : admobAndroidInterstitialKey, 0);
             }
             else
             {
@@ -246,6 +246,7 @@ public class AdvShower : MonoBehaviour {
 		ScheduledTaskManager.main.WaitFor (1.0f).Then (() => {
 			nativeX.LoadInterstitialAd(false);
 			nativeX.LoadMoreAppsAd(false);
+			ShowButton(nativeXOW_Button);
 		});	
 	}
 
