@@ -31,7 +31,7 @@ public class AdvTapjoy : AdvertisementBase {
 	
 
 	/// <summary>
-	/// Only one connect callback is held. It is never cleared, so any later connect result,
+	/// Only one connect callback is held. It is not cleared on success, so any later connect result,
 	/// including one started by LoadOffers, invokes it again.
 	/// </summary>
 	void Connect(Action<bool> callback) {
@@ -131,13 +131,13 @@ public class AdvTapjoy : AdvertisementBase {
 	}
 
 	/// <summary>
-	/// On failure it connects again immediately, and keeps doing so until a connect succeeds.
+	/// On failure it drops the callback. The next LoadVideo call connects again.
 	/// </summary>
 	void ConnectAndLoadVideo(bool success) {
 		if(success) {
 			_LoadVideo();
 		} else {
-			Connect(ConnectAndLoadVideo);
+			connectCallback = null;
 		}
 	}
 
@@ -229,13 +229,13 @@ public class AdvTapjoy : AdvertisementBase {
 	}
 
 	/// <summary>
-	/// Each failed request for the video placement is retried at once through the stored field, not
-	/// the argument.
+	/// A failed request for the video placement is not repeated here. The next LoadVideo call
+	/// requests it again.
 	/// </summary>
 	void HandlePlacementRequestFailure(TJPlacement placement, string error) {
 
 		if(placement.GetName() == "video_unit") {
-			directPlayPlacement.RequestContent();
+			// The next LoadVideo call requests content again.
 		}
 	}
 
