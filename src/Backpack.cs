@@ -302,6 +302,11 @@ public class Backpack
             }
             else
             {
+                if (HasEnoughSpace())
+                {
+                    item.OverlappingCount = itemData.itemCount;
+                    items.Add(item);
+                }
             }
         }
         string itemStr = ItemToString(items);
