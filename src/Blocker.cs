@@ -97,6 +97,15 @@ public class Blocker : MonoBehaviour
 	void OnEnable()
 	{
 		SubscribeTapEvent();
+		if (_currentContainer != null)
+		{
+			_currentContainer.OnTileDestriedEvent -= OnTileDestroied;
+			_currentContainer.OnBlockerDestriedEvent -= OnBlockerDestroied;
+			_currentContainer.OnTileNeighbourDestroiedEvent -= OnTileNeighbourDestroied;
+			_currentContainer.OnTileDestriedEvent += OnTileDestroied;
+			_currentContainer.OnBlockerDestriedEvent += OnBlockerDestroied;
+			_currentContainer.OnTileNeighbourDestroiedEvent += OnTileNeighbourDestroied;
+		}
 	}
 	
 	/// <summary>
