@@ -101,6 +101,7 @@ public class BlockerCage : BlockerBase
         {
             _destroyedDone = true;
 			ownerBlocker.currentContainer.isCaged = false;
+			TileGameManager.Instance.obstacleContainers.Remove(ownerBlocker.currentContainer);
             CageTriggerToSpawnAll();
             ownerBlocker.OnTileDestriedEvent -= OnTileDestroied;
             ownerBlocker.LateUpdateEvent -= OnLateUpdate;
