@@ -369,6 +369,10 @@ public class BlockerEvilEye : BlockerBase
     {
         _destroyPause = TileGameManager.Instance.configData.destroyPause;
         ownerBlocker.currentContainer.isObstacle = false;
+        if (lastMoveCount % 2 != 0)
+        {
+            UnfreezeNeighbour();
+        }
         // Marks the container as just destroyed; the 4 is passed unchanged to
         // SetJustDestroiedMarkOn.
         ownerBlocker.currentContainer.SetJustDestroiedMarkOn(4);
