@@ -141,6 +141,8 @@ public class BuyAreaPanel : GameBasePanel
             ConfigContext.Instance.OpenAreaByID(_currentID);
 
             NotifyUtil.SendNotifyToUI(UIMessageEnum.OnOpenLockCloud, _cloudLock);
+            CancelPlayLeanTween(_transform.gameObject);
+            _transform.localPosition = Vector3.zero;
             PanelController.HidePanel(UIPanelEnum.BuyAreaPanel);
 
             WindowInfo info = new WindowInfo();
@@ -204,6 +206,7 @@ public class BuyAreaPanel : GameBasePanel
         ScheduledTaskManager.main.WaitFor(0.6f).Then(delegate()
         {
             // Resets the slid position so the panel appears centred the next time it opens.
+            CancelPlayLeanTween(_transform.gameObject);
             _transform.localPosition = Vector3.zero;
             PanelController.HidePanel(UIPanelEnum.BuyAreaPanel);
             
