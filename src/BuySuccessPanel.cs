@@ -93,8 +93,15 @@ public class BuySuccessPanel : GameBasePanel
             _itemQuantityLabel.IsOpen = false;
             _coinLabel.IsOpen = false;
 
-            // Items are added under the grid on every open of this type, and nothing shown here
-            // removes the earlier ones.
+            // Gift items from an earlier open of this type are removed before the new ones are added.
+            for(int i = _parentGrid.transform.childCount - 1; i >= 0; i--)
+            {
+                Transform child = _parentGrid.transform.GetChild(i);
+                if(child.GetComponent<GiftItemComponent>() == null)
+                    continue;
+                child.parent = null;
+                Object.Destroy(child.gameObject);
+            }
             CreateGiftItemCom();
         }
     }

@@ -40,6 +40,7 @@ namespace UnityEngine
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount { get { return _children.Count; } }
+        public Transform GetChild(int index) { return _children[index]; }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
