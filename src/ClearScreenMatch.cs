@@ -69,7 +69,7 @@ public class ClearScreenMatch : DoubleSpecialMatchBase {
 					if (t != null && t.currentTile != null && t.tileType != TileTypeEnum.SpiderWeb
 						&& t.tileType != TileTypeEnum.Item && t.tileType != TileTypeEnum.QuickSand
 						&& t.tileType != TileTypeEnum.ColorStar &&!t.currentTile.TestDestroyState ()) {
-						if (!tileContainer.isCaged && !tile.newlySpawned) {
+						if (!tileContainer.isCaged && !t.newlySpawned) {
 							t.speciallyDestroied = true;
 						}
 						t.Destruct (_unspawnData);
