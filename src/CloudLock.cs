@@ -217,6 +217,11 @@ public class CloudLock : MonoBehaviour {
 	private void CreateKey(bool isShow){
 		keyGroup.gameObject.SetActive(isShow);
 		if(isShow){
+			foreach(CloudKey oldKey in _cloudKeyList){
+				Destroy(oldKey.gameObject);
+			}
+			_cloudKeyList.Clear();
+			currentKey = 0;
 			int num = ConfigContext.Instance.GetNeedKeyByArea();
 			Transform tran = GameObjectUtil.LoadGameObject("Component/CloudKey");
 			for(int i = 0; i < num; i ++){
