@@ -85,7 +85,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 		this.effect.PlaySpecialDoubleT (this._currentContainer.GetPosition());
 		this.effect.PlayTileDestroy (this._currentContainer.GetPosition());
 
-		this._leftContainers.Clear ();
+		this._leftContainers = new Queue<TileContainerBase> ();
 		// Every collider on _cLayerMask must carry a TileContainerBase, or GetComponent returns
 		// null and the next line throws. Rays reach 30 world units.
 		RaycastHit2D[] leftContainerHits = this._raycaster.CastRayLeftAll (this._leftRayCastPoint, 30f, _cLayerMask);
@@ -101,7 +101,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._rightContainers.Clear ();
+		this._rightContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] rightContainerHits = this._raycaster.CastRayRightAll (this._rightRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in rightContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -112,7 +112,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._upwardContainers.Clear ();
+		this._upwardContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] upContainerHits = this._raycaster.CastRayUpAll (this._upRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in upContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -123,7 +123,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._downwardContainers.Clear ();
+		this._downwardContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] downContainerHits = this._raycaster.CastRayDownAll (this._downRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in downContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -134,7 +134,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._upLeftContainers.Clear ();
+		this._upLeftContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] upLeftContainerHits = this._raycaster.CastRayLeftUpAll (this._leftUpRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in upLeftContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -145,7 +145,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._upRightContainers.Clear ();
+		this._upRightContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] upRightContainerHits = this._raycaster.CastRayRightUpAll (this._rightUpRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in upRightContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -156,7 +156,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._downLeftContainers.Clear ();
+		this._downLeftContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] downLeftContainerHits = this._raycaster.CastRayLeftDownAll (this._leftDownRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in downLeftContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
@@ -167,7 +167,7 @@ public class CombinationCrossMatch : DoubleSpecialMatchBase {
 			}
 		}
 
-		this._downRightContainers.Clear ();
+		this._downRightContainers = new Queue<TileContainerBase> ();
 		RaycastHit2D[] downRightContainerHits = this._raycaster.CastRayRightDownAll (this._rightDownRayCastPoint, 30f, _cLayerMask);
 		foreach (var rh in downRightContainerHits) {
 			TileContainerBase containerBase = rh.collider.GetComponent<TileContainerBase> ();
