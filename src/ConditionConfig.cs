@@ -150,9 +150,9 @@ public class ConditionConfig : MonoBehaviour{
         sortedProbablityValueList.Sort();
         sortedElementProbablityDic = new Dictionary<TileElementEnum, float>();
         foreach (float value in sortedProbablityValueList) {
-            // Picks the first entry with this exact probability; two colours sharing a value both
-            // resolve to the same key, and the second Add then throws a duplicate-key exception.
-            TileElementEnum key = _elementProbablityDic.SingleOrDefault(x => x.Value == value).Key;
+            // Picks the first entry with this exact probability that is not yet added, so colours
+            // sharing a value each get their own key.
+            TileElementEnum key = _elementProbablityDic.FirstOrDefault(x => x.Value == value && !sortedElementProbablityDic.ContainsKey(x.Key)).Key;
             sortedElementProbablityDic.Add(key, value);
         }
     }
