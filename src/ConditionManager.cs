@@ -40,8 +40,14 @@ public class ConditionManager : MonoBehaviour
     void Awake()
     {
         _instance = this;
-        // Subscribed here and removed in OnDisable, so re-enabling the object does not subscribe
-        // again.
+    }
+
+    /// <summary>
+    /// 启用对象时，绑定观察者模式
+    /// </summary>
+    void OnEnable()
+    {
+        // Subscribed here and removed in OnDisable, so re-enabling the object subscribes again.
         Loader.OnLevelLoadingCompleteEvent += OnLevelLoadingComplete;
         TileGameManager.Instance.OnConditionAfterMoveChangeEvent += OnConditionChanged;
         TileGameManager.Instance.OnCollectionChangeEvent += OnCollectionChanged;
