@@ -936,10 +936,12 @@ public class ConfigDataCenter : CenterBase {
 	
 	
 	public void GetRemotePlayerInfo(System.Action<string> callback){
-		// The callback parameter is not called. The response goes to the requestCallback field,
-		// and only when that field is set.
+		// The response goes to the callback parameter when given, and to the requestCallback
+		// field when that field is set to a different delegate.
 		ConnectionCenter.GetInstance().ServerAPIRequest("/index.php/api/login", 3.0f, 5.0f, (info) => { 
-			if(requestCallback!=null)
+			if(callback!=null)
+				callback(info);
+			if(requestCallback!=null && requestCallback!=callback)
 				requestCallback(info);
 		});
 	}
