@@ -237,6 +237,7 @@ public class ConnectionCenter:CenterBase {
 
 			Dictionary<string,Func<string>> itemDic12 = new Dictionary<string,Func<string>> ();
 			itemDic12.Add("area_lock", GetAreaLockInfo);
+			commandsDic.Add(AREA_LOCK_URL, itemDic12);
 
 			Dictionary<string,Func<string>> itemDic13 = new Dictionary<string,Func<string>> ();
 			itemDic13.Add("energy", GetEnergy);
@@ -485,7 +486,7 @@ public class ConnectionCenter:CenterBase {
 		Dictionary<string,Func<string>> requestDic = commandsDic[requestUrl];
 		if (requestDic.Count > 0){
 			foreach(KeyValuePair<string,Func<string>> item in requestDic){
-                paramater.Add(item.Key, item.Value.Invoke());
+                paramater[item.Key] = item.Value.Invoke();
 			}
 		}
 
