@@ -12,7 +12,7 @@ public class ConnectionManager : GameBaseBehaviour
 	{
 		set
 		{
-			PID = ((int)PlatformEnum).ToString ();
+			_pID = ((int)PlatformEnum).ToString ();
 			_pID = value;
 		}
 		get
