@@ -124,7 +124,7 @@ public class DateUtil
         System.DateTime dt = new System.DateTime(1970, 1, 1); 
         System.DateTime dt2 = dt.AddSeconds(seconds);
         
-        string dt2str = dt2.ToString();
+        string dt2str = dt2.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
         string[] spit = dt2str.Split(' ');
         
         string[] spitnew = spit[0].Split('/');
