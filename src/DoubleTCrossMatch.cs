@@ -100,7 +100,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
         _tile.destroying = true;
         
         //left
-        _upLeftContainersU.Clear();
+        _upLeftContainersU = new Queue<TileContainerBase>();
         // Each of the four diagonals is cast from three starting points: one tile above, the piece
         // itself, and one tile below. That gives twelve independent lanes. The cast length of 30
         // units is meant to reach past the board edge in that direction.
@@ -124,7 +124,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _upLeftContainersM.Clear();
+        _upLeftContainersM = new Queue<TileContainerBase>();
         RaycastHit2D[] upLeftRayResults2 = _rayCaster.CastRayLeftUpAll(_currentPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in upLeftRayResults2)
         {
@@ -138,7 +138,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _upLeftContainersD.Clear();
+        _upLeftContainersD = new Queue<TileContainerBase>();
         RaycastHit2D[] upLeftRayResults3 = _rayCaster.CastRayLeftUpAll(_downCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in upLeftRayResults3)
         {
@@ -152,7 +152,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
        
-        _upRightContainersU.Clear();
+        _upRightContainersU = new Queue<TileContainerBase>();
         RaycastHit2D[] upRightRayResults = _rayCaster.CastRayRightUpAll(_upCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in upRightRayResults)
         {
@@ -166,7 +166,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _upRightContainersM.Clear();
+        _upRightContainersM = new Queue<TileContainerBase>();
         RaycastHit2D[] upRightRayResults2 = _rayCaster.CastRayRightUpAll(_currentPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in upRightRayResults2)
         {
@@ -180,7 +180,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _upRightContainersD.Clear();
+        _upRightContainersD = new Queue<TileContainerBase>();
         RaycastHit2D[] upRightRayResults3 = _rayCaster.CastRayRightUpAll(_downCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in upRightRayResults3)
         {
@@ -194,7 +194,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downLeftContainersU.Clear();
+        _downLeftContainersU = new Queue<TileContainerBase>();
         RaycastHit2D[] downLeftRayResults = _rayCaster.CastRayLeftDownAll(_upCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downLeftRayResults)
         {
@@ -208,7 +208,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downLeftContainersM.Clear();
+        _downLeftContainersM = new Queue<TileContainerBase>();
         RaycastHit2D[] downLeftRayResults2 = _rayCaster.CastRayLeftDownAll(_currentPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downLeftRayResults2)
         {
@@ -222,7 +222,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downLeftContainersD.Clear();
+        _downLeftContainersD = new Queue<TileContainerBase>();
         RaycastHit2D[] downLeftRayResults3 = _rayCaster.CastRayLeftDownAll(_downCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downLeftRayResults3)
         {
@@ -236,7 +236,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downRightContainersU.Clear();
+        _downRightContainersU = new Queue<TileContainerBase>();
         RaycastHit2D[] downRightRayResults = _rayCaster.CastRayRightDownAll(_upCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downRightRayResults)
         {
@@ -250,7 +250,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downRightContainersM.Clear();
+        _downRightContainersM = new Queue<TileContainerBase>();
         RaycastHit2D[] downRightRayResults2 = _rayCaster.CastRayRightDownAll(_currentPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downRightRayResults2)
         {
@@ -264,7 +264,7 @@ public class DoubleTCrossMatch : DoubleSpecialMatchBase
             }
         }
         
-        _downRightContainersD.Clear();
+        _downRightContainersD = new Queue<TileContainerBase>();
         RaycastHit2D[] downRightRayResults3 = _rayCaster.CastRayRightDownAll(_downCastPosition, 30f,_cLayerMask);
         foreach (RaycastHit2D hitResult in downRightRayResults3)
         {
