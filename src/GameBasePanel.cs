@@ -16,6 +16,7 @@ public class GameBasePanel : GameUIBase
     /// </summary>
     public bool isExcPlaying=false;
     private bool isPlayed = false;
+    private int excPlayId = 0;
     private bool hasGetAlpha = false;
     private ExceptionTran _ExceptionTran;
     private Transform _loadingEffect;
@@ -129,6 +130,7 @@ public class GameBasePanel : GameUIBase
         // Cleared here so exactly one of click, direct close or timeout can run the close
         // animation.
         isPlayed = false;
+        excPlayId++;
 
         //停止之前的curve
         CancelPlayLeanTween(_excTran.gameObject);
@@ -306,9 +308,10 @@ public class GameBasePanel : GameUIBase
     {
         // Same close sequence as a click; it runs after 6 seconds and does nothing if the notice
         // was already closed.
+        int playId = excPlayId;
         ScheduledTaskManager.main.WaitFor(6.0f).Then(delegate
         {
-            if (isPlayed)
+            if (isPlayed || playId != excPlayId)
             {
                 return;
             }
