@@ -146,7 +146,7 @@ public class ItemSystem {
     }
 
     /// <summary>
-    /// Returns the stack size of the last matching entry, or 0 if the backpack is empty or has
+    /// Returns the total units across all matching entries, or 0 if the backpack is empty or has
     /// none.
     /// </summary>
     public int GetItemCount(ItemType type) {
@@ -157,7 +157,7 @@ public class ItemSystem {
         }
         for (int i = 0; i < items.Count; i++) {
             if (items[i].Type == type) {
-                count = items[i].OverlappingCount;
+                count += items[i].OverlappingCount;
             }
         }
         return count;
