@@ -109,11 +109,11 @@ public class LabelUpTool : MonoBehaviour
     /// </summary>
     private void UpdateBloodValue(float value)
     {
-        // A zero change starts no tween, so isPlaying is reset here or the queue would stall;
-        // queued items are left for the next call.
+        // A zero change starts no tween, so the completion step runs here to reset isPlaying
+        // and start the next queued item.
         if (value == 0.0f)
         {
-            isPlaying = false;
+            UpdateBloodComplete();
             return;
         }
         if (hpBGSprite != null)
@@ -153,10 +153,11 @@ public class LabelUpTool : MonoBehaviour
         isPlaying = false;
         if (addList != null && addList.Count > 0)
         {
-            AddStateObj(StateObjEnum.LabelObj, addList[0], parentPanel);
+            float nextValue = addList[0];
             // Removes the first element equal to the head value, which is the head itself since it
             // matches.
             addList.Remove(addList[0]);
+            AddStateObj(StateObjEnum.LabelObj, nextValue, parentPanel);
         }
     }
 
@@ -208,8 +209,9 @@ public class LabelUpTool : MonoBehaviour
         //检查待添加队列是否为空，如果有则继续添加
         if (addList != null && addList.Count > 0)
         {
-            AddStateObj(StateObjEnum.LabelObj, addList[0], parentPanel);
+            float nextValue = addList[0];
             addList.Remove(addList[0]);
+            AddStateObj(StateObjEnum.LabelObj, nextValue, parentPanel);
         }
     }
 
