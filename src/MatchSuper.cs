@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Unlike the other kinds, only partners that are newly converted are destroyed; plain partners are
+/// Only plain partners are destroyed; partners that are newly converted are
 /// left on the board.
 /// </summary>
 public class MatchSuper : MatchBase
@@ -23,7 +23,7 @@ public class MatchSuper : MatchBase
 		List<Tile> neighbourWatches = _ownerTile.matchableTilesRow;
 		if (neighbourWatches != null && neighbourWatches.Count>0) {
 			foreach (Tile neighbour in neighbourWatches) {
-				if (neighbour.newlyConverted) {
+				if (!neighbour.newlyConverted) {
 					neighbour.Destruct(data);
 				}
 			}
@@ -32,7 +32,7 @@ public class MatchSuper : MatchBase
 		List<Tile> neighbourFaces = _ownerTile.matchableTilesCol;
 		if (neighbourFaces != null && neighbourFaces.Count>0) {
 			foreach (Tile neighbour in neighbourFaces) {
-				if (neighbour.newlyConverted) {
+				if (!neighbour.newlyConverted) {
 					neighbour.Destruct(data);
 				}
 			}
