@@ -1616,6 +1616,7 @@ public class MenuPanel : GameBasePanel
 
         _clickedBack = true;
         ScheduledTaskManager.main.StopAllTaskQueues();
+        TileGameManager.Instance.isBackFromGame = true;
         ConditionManager.Instance.Reset();
         DoesNotStart();
 
