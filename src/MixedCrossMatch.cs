@@ -57,8 +57,8 @@ public class MixedCrossMatch:DoubleSpecialMatchBase
 	}
 
 	/// <summary>
-	/// Links are followed without null checks, so a tile on or next to the board edge throws here.
-	/// Example: on the top row _up is null, and reading _up.neighborLeft fails.
+	/// Links are followed only from non-null cells, so cells beyond the board edge stay null.
+	/// Example: on the top row _up is null, and _upLeft stays null.
 	/// </summary>
 	void CacheContainers ()
 	{
@@ -66,26 +66,26 @@ public class MixedCrossMatch:DoubleSpecialMatchBase
 		_down = _currentContainer.neighborDown;
 		_left = _currentContainer.neighborLeft;
 		_right = _currentContainer.neighborRight;
-		_upLeft = _up.neighborLeft;
-		_upRight = _up.neighborRight;
-		_downLeft = _down.neighborLeft;
-		_downRight = _down.neighborRight;
-		_upper = _up.neighborUp;
-		_downer = _down.neighborDown;
-		_lefter = _left.neighborLeft;
-		_righter = _right.neighborRight;
-		_upLeftU = _upLeft.neighborUp;
-		_upLeftL = _upLeft.neighborLeft;
-		_upLefter = _upLeftU.neighborLeft;
-		_upRightU = _upRight.neighborUp;
-		_upRightR = _upRight.neighborRight;
-		_upRighter = _upRightU.neighborRight;
-		_downLeftL = _downLeft.neighborLeft;
-		_downLeftD = _downLeft.neighborDown;
-		_downLefter = _downLeftD.neighborLeft;
-		_downRightR = _downRight.neighborRight;
-		_downRightD = _downRight.neighborDown;
-		_downRighter = _downRightD.neighborRight;
+		_upLeft = _up != null ? _up.neighborLeft : null;
+		_upRight = _up != null ? _up.neighborRight : null;
+		_downLeft = _down != null ? _down.neighborLeft : null;
+		_downRight = _down != null ? _down.neighborRight : null;
+		_upper = _up != null ? _up.neighborUp : null;
+		_downer = _down != null ? _down.neighborDown : null;
+		_lefter = _left != null ? _left.neighborLeft : null;
+		_righter = _right != null ? _right.neighborRight : null;
+		_upLeftU = _upLeft != null ? _upLeft.neighborUp : null;
+		_upLeftL = _upLeft != null ? _upLeft.neighborLeft : null;
+		_upLefter = _upLeftU != null ? _upLeftU.neighborLeft : null;
+		_upRightU = _upRight != null ? _upRight.neighborUp : null;
+		_upRightR = _upRight != null ? _upRight.neighborRight : null;
+		_upRighter = _upRightU != null ? _upRightU.neighborRight : null;
+		_downLeftL = _downLeft != null ? _downLeft.neighborLeft : null;
+		_downLeftD = _downLeft != null ? _downLeft.neighborDown : null;
+		_downLefter = _downLeftD != null ? _downLeftD.neighborLeft : null;
+		_downRightR = _downRight != null ? _downRight.neighborRight : null;
+		_downRightD = _downRight != null ? _downRight.neighborDown : null;
+		_downRighter = _downRightD != null ? _downRightD.neighborRight : null;
 		
 		InitContainerList ();
 	}
