@@ -28,8 +28,8 @@ public class PanelController : GameBaseBehaviour
 	public Transform panelParent;
 	public List<PanelInfo> panelList;
 	/// <summary>
-	/// Mirrors openedList.Count after each open or close; DisposeAllPanel resets it to zero without
-	/// clearing openedList.
+	/// Mirrors openedList.Count after each open or close; DisposeAllPanel resets it to zero and
+	/// clears openedList.
 	/// </summary>
 	private int openedCount = 0;
 	/// <summary>
@@ -84,17 +84,22 @@ public class PanelController : GameBaseBehaviour
     /// </summary>
     public static void HidePanel(UIPanelEnum type)
     {
-        // Only logs when no controller exists; the call below still dereferences _instance and
-        // throws.
+        // Only logs and returns when no controller exists.
         if (_instance == null)
+        {
             Debug.LogError("panel controller is not find!!!");
+            return;
+        }
         _instance.DisposePanel(type);
     }
 
     public static void HideAllPanel()
     {
         if (_instance == null)
+        {
             Debug.LogError("panel controller is not find!!!");
+            return;
+        }
         _instance.DisposeAllPanel();
     }
 
@@ -104,7 +109,10 @@ public class PanelController : GameBaseBehaviour
     public static GameBasePanel GetCurrentPanel()
 	{
 		if (_instance == null)
+		{
 			Debug.LogError("panel controller is not find!!!");
+			return null;
+		}
 		return _instance.currentPanel;
 	}
 
@@ -114,14 +122,20 @@ public class PanelController : GameBaseBehaviour
 	public static UIPanelEnum GetTopPanel()
 	{
 		if (_instance == null)
+		{
 			Debug.LogError("panel controller is not find!!!");
+			return UIPanelEnum.None;
+		}
 		return _instance.GetTopPanelType();
 	}
 
 	public static GameBasePanel GetOpenedPanelByType(UIPanelEnum type)
 	{
 		if (_instance == null)
+		{
 			Debug.LogError("panel controller is not find!!!");
+			return null;
+		}
 		GameObject instPanel = _instance.GetOpenedObjectByType(type);
 		if (instPanel == null)
 			return null;
@@ -131,7 +145,10 @@ public class PanelController : GameBaseBehaviour
 	public static bool HasPanelOpened (UIPanelEnum type)
 	{
 		if (_instance == null)
+		{
 			Debug.LogError("panel controller is not find!!!");
+			return false;
+		}
 
 		return _instance.HasOpened(type);
 	}
@@ -301,12 +318,10 @@ public class PanelController : GameBaseBehaviour
 		if (panel != null)			//打开界面不管是否存在，都会遮罩更新,所有后开的界面遮罩比之前的更深
 		{
 			_currentPanel = panel;
-			if (!openedList.Contains(type))
-			{
-				openedList.Add(type);
-			}
+			openedList.Remove(type);
+			openedList.Add(type);
 			openedCount = openedList.Count;
-			// Reopening a type that is already listed keeps its slot but still gets depth count *
+			// Reopening a type that is already listed moves it to the end and gets depth count *
 			// 4, above every restacked panel. For example, with three panels open it gets 12,
 			// while the others sit at 0, 4 and 8.
 			int depth = openedCount * 4;
@@ -388,12 +403,13 @@ public class PanelController : GameBaseBehaviour
 	}
     
     /// <summary>
-    /// Closes and deactivates every created panel, but leaves openedList and _currentPanel as they
-    /// are.
+    /// Closes and deactivates every created panel, and clears openedList and _currentPanel.
     /// </summary>
     private void DisposeAllPanel()
     {
         openedCount = 0;
+        openedList.Clear();
+        _currentPanel = null;
         foreach (var item in panelDic)
         {
             GameBasePanel panel = item.Value.GetComponent<GameBasePanel>();
