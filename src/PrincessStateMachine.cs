@@ -166,6 +166,7 @@ public class PrincessStateMachine : MonoBehaviour{
 		// states are only registered.
 		if ( _states.Count == 0 ){
 
+			_states.Add(inState);
 			_currentState = inState;
 			_defaultState = inState;
 			
@@ -181,6 +182,7 @@ public class PrincessStateMachine : MonoBehaviour{
 		}else{
 			_previousState = _currentState;
 			inState.ownerStateMachine = this;
+			_states.Add(inState);
 		}
 	}
 
@@ -438,12 +440,8 @@ public class PrincessStateMachine : MonoBehaviour{
 		if (_previousState == null)
 			return;
 
-		PrincessBaseState tempState = _currentState;
-		_currentState.OnExit();
 		object stateObject = _previousState.GetDataObject();
 		GoToState(_previousState, stateObject);
-		_currentState = _previousState;
-		_previousState = tempState;
 		
 	}	
 	
