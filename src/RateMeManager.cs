@@ -24,7 +24,11 @@ public class RateMeManager : ManagerBase {
 
 	public bool IsAbleToRate()
 	{
-		return rate.IsAbleToRate();
+		if (rate == null)
+		{
+			rate = GetGameConfigManager().configData.rateMe;
+		}
+		return rate != null && rate.IsAbleToRate();
 	}
 
     /// <summary>
