@@ -33,6 +33,7 @@ public class RewardPanel : GameBasePanel
         SoundManager.PlaySFX(SoundManager.LoadFromGroup("Windows"));
 		_winInfo = info;
 			if(info.addCoin > 0){
+				this._coinLabel.enabled = true;
 	            if(Language.CurrentLanguage() == LanguageCode.EN && info.addCoin != 1){
 					_coinLabel.text = Language.Get<int>("RewardPanel.Label.AddCoin",info.addCoin) + "s";
 				}else{
@@ -46,6 +47,7 @@ public class RewardPanel : GameBasePanel
 			}
           
 			if(info.addVoucher > 0){
+				this._voucherLabel.enabled = true;
 				if(info.addCoin > 0){
 					_voucherLabel.text = Language.Get<int>("RewardPanel.Label.AddVoucher2",info.addVoucher);
 				}else{
