@@ -29,6 +29,7 @@ public class ScoreAnimation : MonoBehaviour {
         fadeOut = - 1.0f / floatScoreData.fadeOutTime;
         scaleFade = _floatScoreData.sizeFactor / _floatScoreData.fadeInTime;
         displayTime = floatScoreData.displayTime;
+        scale = 0.0f;
 
         meshRenderer = GetComponent<MeshRenderer>();
         textMesh = _textMesh;
