@@ -229,15 +229,21 @@ public class SocialPlatformManager {
 
     public void CheckIfPageLiked(string pageId)
     {
-        currentPlatform.CheckIfPageLiked(pageId, (bool liked) =>
+        if (currentSocialPlatformType != SocialPlatformEnum.None)
         {
-            isSocialPageLiked = liked;
-        });
+            currentPlatform.CheckIfPageLiked(pageId, (bool liked) =>
+            {
+                isSocialPageLiked = liked;
+            });
+        }
     }
 
     public void LikePage(string pageId)
     {
-        currentPlatform.LikePage(pageId);
+        if (currentSocialPlatformType != SocialPlatformEnum.None)
+        {
+            currentPlatform.LikePage(pageId);
+        }
     }
 
 	public string GetPlayerId()
