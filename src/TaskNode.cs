@@ -28,7 +28,7 @@ public abstract class TaskNodeComposite : TaskNode {
 	}
 	
 	/// return if the condition of this node has been satisfied
-	public virtual bool Update(TaskData data) {
+	public override bool Update(TaskData data) {
 		return true;
 	}
 }
