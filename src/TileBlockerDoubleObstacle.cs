@@ -92,7 +92,8 @@ public class TileBlockerDoubleObstacle : TileNormal
             spriteToChange = _tile.GetTransform().FindChild("SpriteRoot").FindChild("Sprite1").GetComponent<tk2dSprite>();
         }
 
-        spriteToChange.SetSprite("DoubleObstacleTwo" + elementTypeName);
+        if (lifeTimes == 3)
+            spriteToChange.SetSprite("DoubleObstacleTwo" + elementTypeName);
         _tile.GetTransform().FindChild("SpriteRoot").FindChild("Sprite0").GetComponent<tk2dSprite>().SetSprite(insideElementType.ToString());
         // Update re-registers each time, so the handler follows the tile into whatever container
         // it now occupies.
