@@ -517,7 +517,7 @@ public class TileContainerBase : MonoBehaviour
         }
 
         _castPos = new Vector3(base.transform.position.x, base.transform.position.y + GetContainerSize().y * 0.5f + 0.05f, 0);
-        RaycastHit2D _hitUp = Physics2D.Raycast(_castPos, -Vector3.up, 0.1f, _containerLayerMask);
+        RaycastHit2D _hitUp = Physics2D.Raycast(_castPos, Vector3.up, 0.1f, _containerLayerMask);
         if (_hitUp.collider)
         {
             _neighborUp = _hitUp.transform.GetComponent<TileContainerBase>();
@@ -654,8 +654,8 @@ public class TileContainerBase : MonoBehaviour
         Vector2 _castPos = new Vector2(base.transform.position.x, base.transform.position.y - GetContainerSize().y * 0.5f - 0.05f);
         RaycastHit2D[] _rayHits = Physics2D.RaycastAll(_castPos, -Vector2.up, 30, _containerLayerMask);
 
-        // The array is sized to the hit count. Ceiling and Spawner hits are skipped and leave a
-        // null slot at that index.
+        // The array is sized to the hit count. Ceiling and Spawner hits are skipped, and the
+        // empty slots they leave are removed after the scan.
         _downwardContainers = new TileContainerBase[_rayHits.Length];
         if (_rayHits != null && _rayHits.Length > 0)
         {
@@ -671,6 +671,7 @@ public class TileContainerBase : MonoBehaviour
                 }
             }
         }
+        _downwardContainers = _downwardContainers.Where(c => c != null).ToArray();
 
         _castPos = new Vector2(base.transform.position.x, base.transform.position.y + GetContainerSize().y * 0.5f + 0.05f);
         RaycastHit2D[] _rayHitsUp = Physics2D.RaycastAll(_castPos, Vector2.up, 30, _containerLayerMask);
@@ -874,7 +875,7 @@ public class TileContainerBase : MonoBehaviour
     private void InitGroundContainer()
     {
         isGrounded = true;
-        RaycastHit2D[] _ray = _rayCaster.CastRayUpAll(_upRayCastPoint, 20, _containerLayerMask);
+        RaycastHit2D[] _ray = _rayCaster.CastRayUpAll(base.transform.position + new Vector3(0, GetContainerSize().y * 0.5f + 0.05f, 0), 20, _containerLayerMask);
         foreach (RaycastHit2D hit in _ray) 
         {
             TileContainerBase container = hit.collider.GetComponent<TileContainerBase>();
@@ -1325,11 +1326,14 @@ public class TileContainerBase : MonoBehaviour
                     _upRightContainer.isCaged == false &&
                     _upRightContainer.containerState == TileContainerStateEnum.Filled)
                 {
-                    _rightSlide = true;
                     Tile _tile = _upRightContainer.GetCurrentTile();
-                    TileStateData _data = new TileStateData();
-                    _data.container = this;
-                    _tile.GoSlideState(_data);
+                    if (_tile && _tile.currentTile.TestStationaryState())
+                    {
+                        _rightSlide = true;
+                        TileStateData _data = new TileStateData();
+                        _data.container = this;
+                        _tile.GoSlideState(_data);
+                    }
                 }
         }
         return _rightSlide;
@@ -2530,6 +2534,7 @@ public class TileContainerBase : MonoBehaviour
     /// </summary>
     public Tile SpawnRandomTile(TileElementEnum tileType) {
 
+        _position = base.transform.position;
         GameObject _obj = ObjectPoolManager.Spawn(_tilePrefab, _position, Quaternion.identity);
         _obj.transform.parent = _tileGroupTransform;
         Tile _result = _obj.GetComponent<Tile>();
