@@ -411,6 +411,10 @@ public class TileFiveMoveState : TileBaseState
 		// merge is resolved.
 		ScheduledTaskManager.main.WaitFor(_tileSlideDelay).Then(() =>
 		{
+            if (!_isDraging)
+            {
+                return;
+            }
 
             TileStateData data = new TileStateData();
             bool isDoubleSpecial = CheckDoubleSpecialMatch();
@@ -545,9 +549,10 @@ public class TileFiveMoveState : TileBaseState
 		if (_elapsedTime > _restoreTime)
 		{
 
-			SlideBack();
+			_elapsedTime = float.MinValue;
+			_isDraging = false;
 
-			tile.GoStationaryState();
+			SlideBack();
 		}
 
 
