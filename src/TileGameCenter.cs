@@ -92,10 +92,9 @@ public class TileGameCenter : MonoBehaviour
 		// max, 11 current gives (850-550)*0.5 = 150.
 		float columnCountOffset = (columnCountMax * pSize * 0.5f - groupSize * 0.5f) * 0.5f;
 		
-		// Converting through ToString fails with a FormatException when the value has a fractional
-		// part.
-		int columnCountOffsetInt = System.Convert.ToInt32(columnCountOffset.ToString());
-		int yOffset = System.Convert.ToInt32((groupSize * 0.5f).ToString());
+		// Converted directly from the float, rounding to the nearest whole pixel.
+		int columnCountOffsetInt = System.Convert.ToInt32(columnCountOffset);
+		int yOffset = System.Convert.ToInt32(groupSize * 0.5f);
 		yOffset = yOffset + columnCountOffsetInt - offsetTmp;
 		
 		// Board and background get the same offset so they stay aligned.
