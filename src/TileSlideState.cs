@@ -214,6 +214,8 @@ public class TileSlideState : TileBaseState
 				_targetContainer.isBookedBySlide = false;
 			}
 			tile.targetContainer = null;
+			_targetContainer.slidingIn = false;
+			tile.isBookedForSlide = false;
 			
 			_currentGround.DecreaseColumnDropCount();
 		}
