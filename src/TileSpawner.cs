@@ -24,7 +24,7 @@ public class TileSpawner : TileBase {
     public override bool TestStationaryState()
     {
         bool ret = false;
-        if (stateMachine.currentState == tileStationaryState)
+        if (stateMachine.currentState == spawnerStationaryState)
         {
             ret = true;
         }
