@@ -107,8 +107,9 @@ public class TileSpawnerStationaryState : TileBaseState
     /// </summary>
     private void SpawnTileRoutine()
     {
-        // If no container qualifies, pos stays at the origin and the tile is still spawned there.
+        // If no container qualifies, nothing is spawned on this pass.
         var pos = Vector3.zero;
+        var found = false;
         foreach (var container in _containersUpwards)
         {
             if (container.containerState != TileContainerStateEnum.Unfilled)
@@ -118,8 +119,12 @@ public class TileSpawnerStationaryState : TileBaseState
 
             pos = container.GetPosition();
             container.containerState = TileContainerStateEnum.Filled;
+            found = true;
             break;
         }
+
+        if (!found)
+            return;
 
         #region 道具计数
 
