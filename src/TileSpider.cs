@@ -54,13 +54,12 @@ public class TileSpider : TileBase{
     }
 
     /// <summary>
-    /// Compares against destroyState, which InitStates never sets, while GoDestroyState uses
-    /// spiderDestroyState.
+    /// Compares against spiderDestroyState, the state GoDestroyState enters.
     /// </summary>
     public override bool TestDestroyState()
     {
         bool ret = false;
-        if (stateMachine.currentState == destroyState)
+        if (stateMachine.currentState == spiderDestroyState)
         {
             ret = true;
         }
