@@ -14,6 +14,7 @@ public class TileItemStationaryState : TileBaseState
     private Vector3 _centerDownRayCastPoint;
     private Vector3 _centerDownOffset;
     private Task _delayEnterRoutine;
+    private int _enterVersion;
     private bool _canPlayAnimation = true;
     private Task _waitToDestroyRoutine;
 
@@ -98,8 +99,11 @@ public class TileItemStationaryState : TileBaseState
     private void DelayEnterRoutine()
     {
 
+        int version = ++_enterVersion;
         ScheduledTaskManager.main.WaitForFrame(1).Then(() =>
         {
+            if (version != _enterVersion)
+                return;
             // The container is looked up again one frame later. The one used in OnEnter may not
             // have been updated yet.
             _currentContainer = GetCurrentContainer();
@@ -147,5 +151,6 @@ public class TileItemStationaryState : TileBaseState
     public override void OnExit()
     {
         this.tile.onSpot = false;
+        _enterVersion++;
     }
 }

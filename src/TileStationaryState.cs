@@ -8,6 +8,7 @@ using System;
 public class TileStationaryState : TileBaseState
 {
     private int _count;
+    private int _enterVersion;
     private bool _canPlayAnimation = true;
 
     public override void InitState()
@@ -51,8 +52,11 @@ public class TileStationaryState : TileBaseState
     {
         // Runs one frame later, so the drop or slide state has finished exiting before the booking
         // is cleared and the animation is chosen.
+        int version = ++_enterVersion;
         ScheduledTaskManagerDelegate work = () =>
         {
+            if (version != _enterVersion)
+                return;
             _currentContainer = GetCurrentContainer();
             if (_currentContainer != null)
                 _currentContainer.isBooked = false;
@@ -100,5 +104,6 @@ public class TileStationaryState : TileBaseState
 
         // onSpot is cleared on leaving, so the next entry decides the landing animation afresh.
         tile.onSpot = false;
+        _enterVersion++;
     }
 }
