@@ -165,6 +165,8 @@ public class TileTimeBomb : TileNormal
             // Reset so the tile subscribes and reads its count again on the next Update if reused.
             isMoveFinishEnventAdded = false;
             ignoreFirstTime = false;
+            _oldMoves = 0;
+            isWarning = false;
         }
     }
 }
