@@ -39,7 +39,12 @@ public class VersionManager : ManagerBase
 
     public bool CheckVersion(string version)
     {
-        float majorVersionF = float.Parse(PlayerPrefs.GetString("version", majorVersion));
+        string savedVersion = PlayerPrefs.GetString("version", majorVersion);
+        if (string.IsNullOrEmpty(savedVersion))
+        {
+            return false;
+        }
+        float majorVersionF = float.Parse(savedVersion);
         float versionF = float.Parse(version);
         if (versionF == majorVersionF)
         {
