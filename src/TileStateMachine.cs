@@ -334,14 +334,9 @@ public class TileStateMachine : MonoBehaviour {
             Debug.LogError("FSM ERROR: Null reference is not allowed. _previousState returned Null.");
             return;
         }
-        // GoToState sets both fields itself; the two lines after it put the same values back, and
-        // the old state's OnExit runs twice.
-        TileBaseState temp = _currentState;
-        _currentState.OnExit();
+        // GoToState sets both fields itself and runs the old state's OnExit.
         object userData = _previousState.GetDataObject();
         GoToState(_previousState, userData);
-        _currentState = _previousState;
-        _previousState = temp;
     }
 
     /// <summary>

@@ -247,9 +247,11 @@ public class WitchStateMachine : MonoBehaviour {
                 _currentStateName = inState.stateName;
                 _currentState.InitState();
                 _currentState.OnEnter();
+                _states.Add(inState);
             } else {
                 _previousState = _currentState;
                 inState.ownerStateMachine = this;
+                _states.Add(inState);
             }
         }
     }
@@ -493,19 +495,11 @@ public class WitchStateMachine : MonoBehaviour {
         if (_previousState == null) {
             Debug.LogError("FSM ERROR: Null reference is not allowed. _previousState returned Null.");
         } else {
-            WitchBaseState temp = _currentState;
-
-            // The current state gets OnExit here and again inside GoToState, so exit logic runs
-            // twice on this path.
-            _currentState.OnExit();
-
+            // The current state gets OnExit once, inside GoToState.
             object data = _previousState.GetDataObject();
             GoToState(_previousState, data);
 
-            // These assignments undo the swap GoToState has just made, so afterwards current and
-            // previous are each other's former values.
-            _currentState = _previousState;
-            _previousState = temp;
+            // GoToState has already swapped current and previous.
         }
     }
 
