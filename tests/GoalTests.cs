@@ -44,7 +44,8 @@ public class GoalTests
     [Fact]
     public void G6_BlockersTakeTheirHitsAndTheIceAndStoneCountsFeedTheGoals()
     {
-        using (GameSession game = OpenLevel(10))
+        // A second hammer bought in the shop for coins, for the evil eye.
+        using (GameSession game = OpenLevel(10, "click _shopButton\nseconds 2\nclick ItemComponent3\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
         {
             string before = game.Run("show");
             Assert.Contains("_collLabel: 3", before);
@@ -60,7 +61,7 @@ public class GoalTests
             Assert.DoesNotContain("QuickSand", after);
             Assert.DoesNotContain("HeavyIce", after);
             // The double obstacle took one of its two hits; every cleared cell was refilled (slides too).
-            Assert.StartsWith("DoubleObstacle", Row(after, 4)[2]);
+            Assert.StartsWith("DoubleObstacleOne", Row(after, 4)[2]);
             Assert.DoesNotContain(".", Enumerable.Range(0, 6).SelectMany(y => Row(after, y)));
             // Ice left: 3 - (ice + heavy ice turned to ice); stone left: 5 - (stone cracked + cracked removed + rock hit).
             Assert.Contains("_collLabel: 1", after);
@@ -72,6 +73,10 @@ public class GoalTests
                 + "click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 3 4\nseconds 4\nshow");
             Assert.DoesNotContain("(grey)", Row(cleared, 4)[5]);
             Assert.DoesNotContain(".", Enumerable.Range(0, 6).SelectMany(y => Row(cleared, y)));
+            // The eye smashed while its neighbours are grey gives them back.
+            Assert.Contains("(grey)", cleared);
+            string freed = game.Run("click LevelItemComponent-1\nframes 3\nclick useButton\nframes 10\ntap 5 5\nseconds 4\nshow");
+            Assert.DoesNotContain("(grey)", freed);
         }
     }
 
