@@ -9,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// M3-M5, M25, M29-M31: Facebook login and the data merge, about-us and customer service, the version
+/// Facebook login and the data merge, about-us and customer service, the version
 /// check, settings, the map guide, saving and restoring progress, and the login's merge rules.
 /// </summary>
 public class AccountTests

@@ -5,7 +5,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// G10: level 4 (the first battle, a witch of 50 blood) played by swaps to her defeat; then level 11 (100 blood each,
+/// The battle: level 4 (the first battle, a witch of 50 blood) played by swaps to her defeat; then level 11 (100 blood each,
 /// Config/DamageData: attack 10/25, witch magic 10/20) played by swaps for the counting and damage rules; the revive
 /// cases on its board with a princess of 40 blood (tests/Levels/Lv_011); level 15, the last, won to the clearance.
 /// </summary>

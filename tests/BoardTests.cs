@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// G1-G5 on the layouts of levels 1 and 2 (host/Levels) and the dead boards of tests/Levels/Lv_002 and Lv_003: a level starts full with a move and no line, swaps clear and
+/// The board, on the layouts of levels 1 and 2 (host/Levels) and the dead boards of tests/Levels/Lv_002 and Lv_003: a level starts full with a move and no line, swaps clear and
 /// refill, specials are made and fire, two stripes combine, a dead board shuffles and hints; then the matcher's rules
 /// on level 1 with painted colours (6, Water, is a colour its spawners never make).
 /// </summary>
@@ -97,7 +97,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G1_LevelStartsFullWithoutALineAndWithAMove()
+    public void LevelStartsFullWithoutALineAndWithAMove()
     {
         using (GameSession game = Open(1, 3))
         {
@@ -114,7 +114,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G2_SwapThatLinesUpClearsScoresAndRefillsAndOneThatDoesNotSlidesBack()
+    public void SwapThatLinesUpClearsScoresAndRefillsAndOneThatDoesNotSlidesBack()
     {
         using (GameSession game = Open(1))
         {
@@ -132,7 +132,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G3_FourTAndFiveMakeTheirSpecialsAndTheColourAndAreaFire()
+    public void FourTAndFiveMakeTheirSpecialsAndTheColourAndAreaFire()
     {
         using (GameSession game = Open(2))
         {
@@ -150,7 +150,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G4_TwoStripesSwappedClearTheirRowAndColumn()
+    public void TwoStripesSwappedClearTheirRowAndColumn()
     {
         using (GameSession game = Open(2))
         {
@@ -169,7 +169,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G5_DeadBoardShufflesIntoAMoveAndTheHintFollows()
+    public void DeadBoardShufflesIntoAMoveAndTheHintFollows()
     {
         using (GameSession game = Open(3, testLevels: true))
         {
@@ -195,7 +195,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void G5_ALineOnlyADoubleObstacleWouldCompleteIsNoMoveSoTheBoardShuffles()
+    public void ALineOnlyADoubleObstacleWouldCompleteIsNoMoveSoTheBoardShuffles()
     {
         // tests/Levels/Lv_002: after its one move, the only lines a hint could offer take a double obstacle as partner or as mover.
         using (GameSession game = Open(2, testLevels: true))

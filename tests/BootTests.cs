@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>M1, M2: the start reaches the login buttons, and a guest login reaches the map.</summary>
+/// <summary>The start reaches the login buttons, and a guest login reaches the map.</summary>
 public class BootTests
 {
     [Fact]

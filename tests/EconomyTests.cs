@@ -3,7 +3,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-/// <summary>M6-M14: coins, items, purchases through billing, energy, push coins.</summary>
+/// <summary>Coins, items, purchases through billing, energy, push coins.</summary>
 public class EconomyTests
 {
     /// <summary>A guest on the map, the daily reward panel closed.</summary>
@@ -40,7 +40,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M6_ShopBuyChargesThePriceAddsTheItemAndShowsSuccess()
+    public void ShopBuyChargesThePriceAddsTheItemAndShowsSuccess()
     {
         using (GameSession game = Map())
         {
@@ -54,7 +54,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M6_PriceCheckLetsExactlyThePriceBuyAndOneCoinShortOpensTheCoinTip()
+    public void PriceCheckLetsExactlyThePriceBuyAndOneCoinShortOpensTheCoinTip()
     {
         using (GameSession game = Map())
         {
@@ -70,7 +70,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M6_BackpackBuyOfAMissingItemGoesThroughSureBuyAndStacksOnRepeat()
+    public void BackpackBuyOfAMissingItemGoesThroughSureBuyAndStacksOnRepeat()
     {
         using (GameSession game = Map())
         {
@@ -87,7 +87,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M13_PlayingALevelCostsOneLife()
+    public void PlayingALevelCostsOneLife()
     {
         using (GameSession game = Map())
         {
@@ -99,7 +99,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M13_OneLifeComesBackAfter1500SecondsWithTheCountdownOnTheMap()
+    public void OneLifeComesBackAfter1500SecondsWithTheCountdownOnTheMap()
     {
         using (GameSession game = Map())
         {
@@ -119,7 +119,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M13_LoginCatchesUpWholeIntervalsAndKeepsTheRemainder()
+    public void LoginCatchesUpWholeIntervalsAndKeepsTheRemainder()
     {
         string dir;
         int last = Now - 4000;
@@ -138,7 +138,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M7_WithNoLivesPlayOffersTheOwnedLifeItemWhoseHandlerAddsALifeAndStartsTheLevel()
+    public void WithNoLivesPlayOffersTheOwnedLifeItemWhoseHandlerAddsALifeAndStartsTheLevel()
     {
         using (GameSession game = Map())
         {
@@ -153,7 +153,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M6_WithNoLivesAndNoLifeItemPlayOffersToBuyOneForCoins()
+    public void WithNoLivesAndNoLifeItemPlayOffersToBuyOneForCoins()
     {
         using (GameSession game = Map())
         {
@@ -167,7 +167,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M6_M7_LoseScreenWithNoLivesUsesTheOwnedLifeItemThenBuysOneAndReplaysThroughLevelInfo()
+    public void M7_LoseScreenWithNoLivesUsesTheOwnedLifeItemThenBuysOneAndReplaysThroughLevelInfo()
     {
         using (GameSession game = Map())
         {
@@ -188,7 +188,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M7_BackpackUseOfALifeItemIsRefusedWhileLivesAreFull()
+    public void BackpackUseOfALifeItemIsRefusedWhileLivesAreFull()
     {
         using (GameSession game = Map())
         {
@@ -204,7 +204,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M8_CoinPackUnpaidGrantsNothingAndPaidCreditsThePack()
+    public void CoinPackUnpaidGrantsNothingAndPaidCreditsThePack()
     {
         using (GameSession game = Map())
         {
@@ -227,7 +227,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M9_FirstChargePackUnpaidGrantsNothingAndPaidGivesCoinsAndThreeOfEachItem()
+    public void FirstChargePackUnpaidGrantsNothingAndPaidGivesCoinsAndThreeOfEachItem()
     {
         using (GameSession game = Map())
         {
@@ -252,7 +252,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M10_RemoveAdsUnpaidShowsTheFailureAndPaidTurnsAdsOff()
+    public void RemoveAdsUnpaidShowsTheFailureAndPaidTurnsAdsOff()
     {
         using (GameSession game = Map())
         {
@@ -273,7 +273,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M11_LifeCapacityCosts288CoinsAndIsRefusedWhenShort()
+    public void LifeCapacityCosts288CoinsAndIsRefusedWhenShort()
     {
         using (GameSession game = Map())
         {
@@ -309,7 +309,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M12_AreaUnlocksFor20CoinsWhenStarsAreShort()
+    public void AreaUnlocksFor20CoinsWhenStarsAreShort()
     {
         using (GameSession game = MapAtTheAreaLock())
         {
@@ -321,7 +321,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M12_EnoughKeysOpenTheAreaWithoutCoins()
+    public void EnoughKeysOpenTheAreaWithoutCoins()
     {
         using (GameSession game = MapAtTheAreaLock())
         {
@@ -340,7 +340,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void M14_PushCoinsAreCreditedOncePerId()
+    public void PushCoinsAreCreditedOncePerId()
     {
         using (GameSession game = Map())
         {

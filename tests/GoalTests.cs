@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G6-G9: blockers, special tiles, the end of a level and in-game items, played on the layouts of
+/// Blockers, special tiles, the end of a level and in-game items, played on the layouts of
 /// levels 5, 6, 8, 10, 12 and 13 (host/Levels; the level lost in its one move: tests/Levels/Lv_013); then the goal and star rules.
 /// </summary>
 public class GoalTests
@@ -42,7 +42,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G6_BlockersTakeTheirHitsAndTheIceAndStoneCountsFeedTheGoals()
+    public void BlockersTakeTheirHitsAndTheIceAndStoneCountsFeedTheGoals()
     {
         // A second hammer bought in the shop for coins, for the evil eye.
         using (GameSession game = OpenLevel(10, "click _shopButton\nseconds 2\nclick ItemComponent3\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
@@ -81,7 +81,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G7_TimeBonusAddsFiveSecondsDiscolourTurnsAndTheBombEndsTheLevel()
+    public void TimeBonusAddsFiveSecondsDiscolourTurnsAndTheBombEndsTheLevel()
     {
         using (GameSession game = OpenLevel(5))
         {
@@ -100,7 +100,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G8_CollectingTheItemWinsAfterTheAwardTimeSavesStarsGivesALifeBackAndUnlocksTheNextLevel()
+    public void CollectingTheItemWinsAfterTheAwardTimeSavesStarsGivesALifeBackAndUnlocksTheNextLevel()
     {
         using (GameSession game = OpenLevel(8))
         {
@@ -127,7 +127,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G8_OutOfMovesOffersFiveMoreMovesThenTheLosePanel()
+    public void OutOfMovesOffersFiveMoreMovesThenTheLosePanel()
     {
         using (GameSession game = OpenLevel(13, testLevels: true))
         {
@@ -139,7 +139,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G8_TakingTheFiveMoreMovesOfferPlaysOn()
+    public void TakingTheFiveMoreMovesOfferPlaysOn()
     {
         using (GameSession game = OpenLevel(13, testLevels: true))
         {
@@ -152,7 +152,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G8_ATimedLevelIsLostWhenTheClockRunsOut()
+    public void ATimedLevelIsLostWhenTheClockRunsOut()
     {
         using (GameSession game = OpenLevel(5))
         {
@@ -163,7 +163,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G9_InGameItemsEachTakeOneFromTheBackpack()
+    public void InGameItemsEachTakeOneFromTheBackpack()
     {
         // The guest owns no swap: one bought in the shop (ItemComponent7) for coins.
         using (GameSession game = OpenLevel(10, "click _shopButton\nseconds 2\nclick ItemComponent7\nseconds 1\nclick _closeButton\nseconds 1\nclick _closeButton\nseconds 1\n"))
@@ -205,7 +205,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G9_TheConvertersChosenBeforeTheLevelPutSpecialsOnTheBoard()
+    public void TheConvertersChosenBeforeTheLevelPutSpecialsOnTheBoard()
     {
         // The guest starts with one of each; the random destroyer is offered from level 13 on, the rainbow potion from level 9.
         using (GameSession game = OpenLevel(13, "", "click LevelItemComponent(Clone)#0\nframes 5\nclick useButton\nframes 5\nclick LevelItemComponent(Clone)#1\nframes 5\nclick useButton\nframes 5\n"))
@@ -219,7 +219,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G9_TheScoreBoosterChosenBeforeTheLevelRaisesTheWonScoreByFifteenPercent()
+    public void TheScoreBoosterChosenBeforeTheLevelRaisesTheWonScoreByFifteenPercent()
     {
         string dir;
         using (GameSession first = new GameSession(online: false))
@@ -243,7 +243,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G6_TheSpiderSwapsOnlyIntoAMatchAndItsWebCountsWhenSmashed()
+    public void TheSpiderSwapsOnlyIntoAMatchAndItsWebCountsWhenSmashed()
     {
         using (GameSession game = OpenLevel(6))
         {
@@ -269,7 +269,7 @@ public class GoalTests
     }
 
     [Fact]
-    public void G7_TheSpawnerDropsTheListedItemOnceAndTheGroundCollectsIt()
+    public void TheSpawnerDropsTheListedItemOnceAndTheGroundCollectsIt()
     {
         using (GameSession game = OpenLevel(6))
         {

@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// M15-M24, M26-M28, M32, E1: daily and level gifts, friends, leaderboard, share, ads, rate, promotion,
+/// Daily and level gifts, friends, leaderboard, share, ads, rate, promotion,
 /// statistics, notifications, level upload, the config editor tool.
 /// </summary>
 public class SocialTests
@@ -271,7 +271,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void M20_WinPanelSharesThroughPostPanelAndInvitesThroughTheShareService()
+    public void WinPanelSharesThroughPostPanelAndInvitesThroughTheShareService()
     {
         using (GameSession game = new GameSession())
         {
