@@ -217,8 +217,8 @@ public static class Program
         h.Append("Content-Type: ").Append(contentType).Append("\r\n");
         h.Append("Content-Length: ").Append(content.Length).Append("\r\n");
         h.Append("Connection: ").Append(keepAlive ? "keep-alive" : "close").Append("\r\n\r\n");
-        byte[] head0 = Encoding.ASCII.GetBytes(h.ToString());
-        stream.Write(head0, 0, head0.Length);
+        byte[] header = Encoding.ASCII.GetBytes(h.ToString());
+        stream.Write(header, 0, header.Length);
         if (!head)
         {
             stream.Write(content, 0, content.Length);

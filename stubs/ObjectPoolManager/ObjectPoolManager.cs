@@ -161,7 +161,7 @@ public static class ObjectPoolManager
 
     private static GameObject Create(Pool pool)
     {
-        GameObject instance = Object.Instantiate(pool.prefab) as GameObject;
+        GameObject instance = Object.Instantiate(pool.prefab);
         instance.transform.parent = Root().transform;
         instance.SetActive(false);
         _owners[instance] = pool;

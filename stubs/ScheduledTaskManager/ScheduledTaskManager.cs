@@ -74,8 +74,7 @@ public class ScheduledTaskManager : MonoBehaviour
     {
         float now = Time.time;
         float dt = Time.deltaTime;
-        TaskQueue[] current = _queues.ToArray();
-        foreach (TaskQueue queue in current)
+        foreach (TaskQueue queue in _queues.ToArray())
         {
             if (queue.done || queue.createdAt == now)
             {

@@ -75,7 +75,7 @@ namespace UnityEngine
         private static void ResumeWaiters(Coroutine ended)
         {
             foreach (Coroutine w in _all.ToArray())
-                if (!w._done && w._wait == (object)ended && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
+                if (!w._done && w._wait == ended && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace UnityEngine
         internal static void ResumeLoadWaiters(AsyncOperation op)
         {
             foreach (Coroutine w in _all.ToArray())
-                if (!w._done && w._wait == (object)op && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
+                if (!w._done && w._wait == op && !Object.IsNull(w._owner) && w._owner.gameObject.activeInHierarchy) Advance(w);
         }
 
         /// <summary>Runs the coroutine until its next yield that has to wait.</summary>

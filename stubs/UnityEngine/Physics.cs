@@ -160,8 +160,7 @@ namespace UnityEngine
             "Tile", "TileContainer", "Blocker", "Spawner", "GuideMask" };
         public static int NameToLayer(string layerName)
         {
-            int i = Array.IndexOf(_names, layerName);
-            return string.IsNullOrEmpty(layerName) ? -1 : i;
+            return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_names, layerName);
         }
     }
 }
