@@ -18,8 +18,7 @@ public class GameObjectUtil
 
     public static Transform InstantiateObject(Transform prefab)
     {
-        GameObject go = Object.Instantiate(prefab.gameObject) as GameObject;
-        return go.transform;
+        return Object.Instantiate(prefab.gameObject).transform;
     }
 
     /// <summary>

@@ -20,7 +20,6 @@ public class StripeMatch : DoubleSpecialMatchBase
 		Init();
 		_currentContainer = _tile.GetCurrentContainer();
 		_raycaster = _tile.GetRayCaster();
-		effect = EffectLibrary.GetInstance();
 	}
 
 	/// <summary>

@@ -259,7 +259,7 @@ public abstract class TileBehaviour : MonoBehaviour
 	{
 		if (element >= TileElementEnum.TileFire && element <= TileElementEnum.TileWater)
 		{
-			return (ItemTypeEnum)(int)element;
+			return (ItemTypeEnum)element;
 		}
 		return ItemTypeEnum.None;
 	}
