@@ -359,50 +359,10 @@ public class SocialTests
     /// <summary>A GET to the game-server stand-in through http_proxy, as another player's device sends it.</summary>
     private static string Server(string endpoint, string query)
     {
-        HttpClientHandler proxy = new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")), UseProxy = true };
-        using (HttpClient http = new HttpClient(proxy))
+        using (HttpClient http = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(Environment.GetEnvironmentVariable("http_proxy")), UseProxy = true }))
         {
             return http.GetStringAsync("http://game-api.example/game/htdocs/index.php/api/" + endpoint + "?" + query).Result;
         }
-    }
-
-    /// <summary>A "drag X Y Dir" lining up three equal tiles on the board that show printed.</summary>
-    private static string FindSwap(string show)
-    {
-        List<string[]> b = new List<string[]>();
-        string[] lines = show.Split('\n');
-        for (int i = Array.FindIndex(lines, l => l.StartsWith("board ")) + 1; i > 0 && i < lines.Length && Regex.IsMatch(lines[i], @"^\s+\d+ "); i++)
-        {
-            b.Add(lines[i].Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1..]);
-        }
-        for (int y = b.Count - 1; y >= 0; y--)
-        {
-            for (int x = 0; x < b[y].Length; x++)
-            {
-                if (x + 1 < b[y].Length && Swaps(b, x, y, x + 1, y)) return "drag " + x + " " + y + " Right";
-                if (y + 1 < b.Count && Swaps(b, x, y, x, y + 1)) return "drag " + x + " " + y + " Down";
-            }
-        }
-        return "seconds 1";
-    }
-
-    private static bool Swaps(List<string[]> b, int x1, int y1, int x2, int y2)
-    {
-        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
-        bool line = Line(b, x1, y1) || Line(b, x2, y2);
-        (b[y1][x1], b[y2][x2]) = (b[y2][x2], b[y1][x1]);
-        return line;
-    }
-
-    private static bool Line(List<string[]> b, int x, int y)
-    {
-        Func<int, int, bool> same = (cx, cy) => cy >= 0 && cy < b.Count && cx >= 0 && cx < b[cy].Length && b[cy][cx] == b[y][x];
-        int h = 1, v = 1;
-        for (int i = 1; same(x - i, y); i++) h++;
-        for (int i = 1; same(x + i, y); i++) h++;
-        for (int i = 1; same(x, y - i); i++) v++;
-        for (int i = 1; same(x, y + i); i++) v++;
-        return h >= 3 || v >= 3;
     }
 
     /// <summary>An ad adapter noting the calls the game makes on it, put in AdvertisementManager's slots (the shipped adapters are empty).</summary>
