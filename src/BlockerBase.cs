@@ -14,7 +14,7 @@ public abstract class BlockerBase
     protected Transform _transform;
     protected TileStateMachine _stateMachine;
     protected TileContainerBase tm;
-    protected int tn;
+    protected int containerLayerMask;
     protected EffectLibrary effect;
     protected int comboScore;
     protected ShowScore showScore;
@@ -67,11 +67,11 @@ public abstract class BlockerBase
     protected TileContainerBase GetCurrentContainer()
     {
         _rayCaster = ownerBlocker.transform.GetComponentInChildren<RayCaster>();
-        tn = LayerMaskUtil.GetRaycastLayer(LayerMaskEnum.TileContainer);
+        containerLayerMask = LayerMaskUtil.GetRaycastLayer(LayerMaskEnum.TileContainer);
         TileContainerBase currentContainer = null;
         if (_rayCaster != null)
         {
-            RaycastHit2D raycastHit = _rayCaster.CastRayForward(tn);
+            RaycastHit2D raycastHit = _rayCaster.CastRayForward(containerLayerMask);
             if (raycastHit.collider != null)
             {
                 currentContainer = raycastHit.collider.GetComponent<TileContainerBase>();
