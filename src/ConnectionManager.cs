@@ -12,7 +12,6 @@ public class ConnectionManager : GameBaseBehaviour
 	{
 		set
 		{
-			_pID = ((int)PlatformEnum).ToString ();
 			_pID = value;
 		}
 		get
