@@ -151,10 +151,9 @@ public class TileSpawnerStationaryState : TileBaseState
                         SpawnItemByTypeEnum(stateData);
                         TileGameManager.Instance.currentItemInScreen++;
                         TileGameManager.Instance.stepsCount = 0;
+                        // Only a drawn item ends the pass; None falls through to a plain tile.
+                        return;
                     }
-                    // Returns even when the drawn item is None, so no tile is spawned on this
-                    // pass.
-                    return;
                 }
             }
             else
@@ -170,9 +169,8 @@ public class TileSpawnerStationaryState : TileBaseState
                         SpawnItemByTypeEnum(stateData);
                         TileGameManager.Instance.currentItemInScreen++;
                         TileGameManager.Instance.stepsCount = 0;
+                        return;
                     }
-
-                    return;
                 }
             }
         }

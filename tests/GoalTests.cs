@@ -283,6 +283,13 @@ public class GoalTests
             Assert.Equal(1, collected.Single(i => i.itemType == ItemTypeEnum.FryingPan).itemCount);
             // The list held one pan: the next refill drops none.
             Assert.DoesNotContain("FryingPan", game.Run("drag 0 2 Up\nseconds 4\nshow"));
+            // A drop entry of no item: the spawner makes a plain tile instead, and leaves no cell marked filled without a tile.
+            ConditionConfig.Instance.dropItemList.Add(new ItemCollectModel { itemType = ItemTypeEnum.None, itemCount = 1 });
+            System.Func<int> hollow = () => Object.FindObjectsOfType<TileContainerBase>().Count(c => c.containerState == TileContainerStateEnum.Filled && c.GetCurrentTile() == null);
+            int before = hollow();
+            Assert.Contains("moves used 3", game.Run("drag 1 2 Right\nseconds 4\nshow"));
+            Assert.Equal(2, ConditionConfig.Instance.ItemIndex);
+            Assert.Equal(before, hollow());
         }
     }
 
