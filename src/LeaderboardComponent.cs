@@ -34,13 +34,13 @@ public class LeaderboardComponent : GameBaseComponent {
 
     public void UpdateComponent(LeaderboardData _info)
     {
-        // A null argument is still stored in info, but the labels keep their old text. The name
-        // label is never set here.
+        // A null argument is still stored in info, but the labels keep their old text.
         info = _info;
 
         if (info == null) return;
         
 		_rankLabel.text = info.rank.ToString();
+		_nameLabel.text = info.nickname;
 		
 		_scoreLabel.text = info.score.ToString();
     }
