@@ -122,8 +122,9 @@ public class ShareSdkSocialPlatform : SocialPlatformBase
 				init();
 				// Must match the file name Share() builds for the image path.
 				string screenShotName = "HighScore.png";
-				// The capture finishes after the current frame, so the file is not on disk yet
-				// when PostScreenshot first checks.
+				// The capture finishes after the current frame, so the file of an earlier share is
+				// removed first: PostScreenshot waits until the new one is on disk.
+				File.Delete(Application.persistentDataPath + "/" + screenShotName);
 				Application.CaptureScreenshot(screenShotName);
 				PostScreenshot(screenShotName,description,callback);
 	}
