@@ -414,11 +414,12 @@ public class Tile : TileBehaviour
 	
 	
 	/// <summary>
-	/// Adds each existing neighbour of the current container in the order down, up, left, right, up
-	/// to four entries.
+	/// Refills the list with each existing neighbour of the current container in the order down, up,
+	/// left, right, up to four entries.
 	/// </summary>
 	private void CacheNeighbours()
 	{
+		_neighbourContainers.Clear();
 		_currentContainer = GetCurrentContainer();
 		if(_currentContainer)
 		{
