@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Blockers, special tiles, the end of a level and in-game items, played on the layouts of
-/// levels 5, 6, 8, 10, 12 and 13 (host/Levels; the level lost in its one move: tests/Levels/Lv_013); then the goal and star rules.
+/// levels 5, 6, 8, 10, 12 and 13 (host/Levels; the level lost in its one move: tests/Levels/Lv_013; the sand corridor: tests/Levels/Lv_010); then the goal and star rules.
 /// </summary>
 public class GoalTests
 {
@@ -123,6 +123,29 @@ public class GoalTests
             Assert.Contains("\"locked\": \"0\"", Record(game, "009"));
             // The level cost one life, the win gives it back.
             string map = game.Run("click _closeButton\nseconds 5\nshow"); Assert.True(map.Contains("_livesLabel: 5"), map);
+        }
+    }
+
+    [Fact]
+    public void QuickSandSpreadsOnlyBesideItself()
+    {
+        using (GameSession game = OpenLevel(10, testLevels: true))
+        {
+            // GameSession's reset of statics leaves the sand's shuffle without its generator (a type initializer runs only once).
+            typeof(RandomizeListTool).GetField("_random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random());
+            // Ten moves on the right: the sand takes 1,1, then the corridor to 5,6: the pool's ten copies are out.
+            foreach (string move in new[] { "8 0 Down", "6 1 Right", "6 0 Down", "8 0 Down", "6 1 Down", "8 0 Down", "6 1 Down", "7 0 Right", "9 0 Down", "8 0 Down" })
+            {
+                game.Run("drag " + move + "\nseconds 4");
+            }
+            // Three Fire over the cage destroy the sand at 1,1 (its copy back to the pool); the next spread reuses that copy at 6,6.
+            string reused = game.Run("drag 4 2 Up\nseconds 4\ndrag 8 0 Right\nseconds 4\nshow");
+            Assert.Equal(".", Row(reused, 1)[1]);
+            Assert.Equal("QuickSand", Row(reused, 6)[6]);
+            // Nothing free beside any sand: no spread, not to 2,1, beside the copy's old cell only.
+            string after = game.Run("drag 9 0 Right\nseconds 4\nshow");
+            Assert.Contains("moves used 13", after);
+            Assert.NotEqual("QuickSand", Row(after, 1)[2]);
         }
     }
 
