@@ -1060,7 +1060,7 @@ public class LevelInfoPanel : GameBasePanel
 
     /// <summary>
     /// The player's own row uses SelfInfo. Other rows look up the friend by openid. A row whose
-    /// info or picture address is missing keeps its default name and picture.
+    /// info or picture address is missing keeps the nickname from its data and the default picture.
     /// </summary>
     private void SetFriendPicture(LeaderboardComponent _com)
     {
