@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 /// <summary>
@@ -89,7 +90,13 @@ public sealed class GameSession : IDisposable
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsLiteral && !f.IsInitOnly)
                         f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+                if (t.TypeInitializer == null) continue;
+                // TypeInitializer.Invoke does not run an initializer a second time; a call from IL does.
+                DynamicMethod rerun = new DynamicMethod("Rerun", null, Type.EmptyTypes, t.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, t.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                rerun.Invoke(null, null);
             }
         }
     }

@@ -131,8 +131,6 @@ public class GoalTests
     {
         using (GameSession game = OpenLevel(10, testLevels: true))
         {
-            // GameSession's reset of statics leaves the sand's shuffle without its generator (a type initializer runs only once).
-            typeof(RandomizeListTool).GetField("_random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random());
             // Ten moves on the right: the sand takes 1,1, then the corridor to 5,6: the pool's ten copies are out.
             foreach (string move in new[] { "8 0 Down", "6 1 Right", "6 0 Down", "8 0 Down", "6 1 Down", "8 0 Down", "6 1 Down", "7 0 Right", "9 0 Down", "8 0 Down" })
             {
